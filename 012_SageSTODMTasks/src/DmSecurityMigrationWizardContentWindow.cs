@@ -1,0 +1,44 @@
+namespace Sage.STO.DMTasks {
+   using System.Windows.Forms;
+   using Sage.Messaging;
+   using Sage.STO.DMBusiness;
+   using Sage.STO.DMPresentation;
+   using Sage.STO.DMSecurityManager;
+
+   /// <summary>
+	/// Class wrapper around DmSettingsPolicyWizards for display in a content window
+	/// </summary>
+	internal class DmSecurityMigrationWizardContentWindow : FormContentWindow {
+		private DocumentManager _dm;
+
+		public DmSecurityMigrationWizardContentWindow() {}
+
+		protected override bool PrepareClose() {
+			// The close and hide decisions are the wizard's. ContentWindow creates the wizard
+			// first if it does not exist yet.
+			return (ContentWindow as DmSecurityMigrationWizard).CanClose();
+      }
+
+		protected override void DoCleanUpOnClose(bool closeContentWindow) {
+
+			IMessageTypeDescriptor typeDescriptor = new MessageTypeDescriptor("DocumentManagement.RefreshSettings");
+			// Posted before base cleanup, so settings listeners refresh once the wizard closes.
+			AppShell.LocalMessageBoard.PostMessage(typeDescriptor.Xml, _dm, null);
+
+			base.DoCleanUpOnClose(closeContentWindow);
+		}
+
+      protected override bool PrepareHide() {
+         return (ContentWindow as DmSecurityMigrationWizard).CanHide();
+      }
+
+		protected override Form CreateContentWindow() {
+			_dm = CreateDocumentManager();
+			DmSecurityMigrationWizard wizard = new DmSecurityMigrationWizard(_dm);
+
+			// Borderless so that the wizard sits inside the shell's content area.
+			wizard.FormBorderStyle = FormBorderStyle.None;
+			return wizard;
+		}
+	}
+}
