@@ -67,7 +67,7 @@ namespace Sage.Configuration.Internal
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to DataLinkerHandlers\pIGetLibraryManifest\ReportLibraryLocation\Library.
+        ///   Looks up a localized string similar to DataLinkerHandlers/pIGetLibraryManifest/ReportLibraryLocation/Library.
         /// </summary>
         internal static string ComponentLibraryExpression {
             get {
@@ -121,7 +121,7 @@ namespace Sage.Configuration.Internal
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Format IDfor the &apos;Location&apos; attribute.
+        ///   Looks up a localized string similar to {0}.{1}.
         /// </summary>
         internal static string FullNameFormat {
             get {
@@ -175,7 +175,7 @@ namespace Sage.Configuration.Internal
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to DataLinkerHandlers\pIGetLibraryManifest\ReportLibraryLocation\Library\ProgId.
+        ///   Looks up a localized string similar to DataLinkerHandlers/pIGetLibraryManifest/ReportLibraryLocation/Library/ProgId.
         /// </summary>
         internal static string LibraryProgIdsExpression {
             get {

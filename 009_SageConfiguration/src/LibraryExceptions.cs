@@ -1,0 +1,58 @@
+using System;
+
+namespace Sage.Configuration
+{
+    /// <summary>
+    /// A library manifest that is malformed or lacks a required value.
+    /// </summary>
+    [Serializable]
+    public class LibraryManifestSchemaException : Exception
+    {
+        public LibraryManifestSchemaException(string libraryManifestFile, string message)
+            : this(libraryManifestFile, message, null)
+        {
+        }
+
+        public LibraryManifestSchemaException(string libraryManifestFile, string message, Exception innerException)
+            : base(message, innerException)
+        {
+            LibraryManifestFile = libraryManifestFile;
+        }
+
+        public string LibraryManifestFile { get; private set; }
+    }
+
+    /// <summary>
+    /// A ProgId listed more than once in a library manifest.
+    /// </summary>
+    [Serializable]
+    public class DuplicateProgIdException : Exception
+    {
+        public DuplicateProgIdException(string progId, string libraryManifestFile, string message)
+            : base(message)
+        {
+            ProgId = progId;
+            LibraryManifestFile = libraryManifestFile;
+        }
+
+        public string ProgId { get; private set; }
+        public string LibraryManifestFile { get; private set; }
+    }
+
+    /// <summary>
+    /// A library whose install folder is missing.
+    /// </summary>
+    [Serializable]
+    public class LibraryDependancyException : Exception
+    {
+        public LibraryDependancyException(string libraryFullName, string expectedLocation, string message)
+            : base(message)
+        {
+            LibraryFullName = libraryFullName;
+            ExpectedLocation = expectedLocation;
+        }
+
+        public string LibraryFullName { get; private set; }
+        public string ExpectedLocation { get; private set; }
+    }
+}
