@@ -7,7 +7,7 @@ using Sage.Business.AOF;
 using Sage.Diagnostics;
 using Sage.STO.TransactionService;
 using Sage.Business.CRE.GeneralLedger.CommonServices;
-using Sage.Business.CRE.GeneralLedger.GeneralLedgerServices;
+using GeneralLedgerServices = Sage.Business.CRE.GeneralLedger.GeneralLedgerServices;
 
 
 namespace Sage.STO.TransactionServiceGLAddin
