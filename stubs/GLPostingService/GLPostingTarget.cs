@@ -26,7 +26,7 @@ namespace Sage.GL.PostingService
         public GLPostingTarget()
         {
             XmlDocument settings = new XmlDocument();
-            settings.Load(Path.Combine(Path.GetDirectoryName(typeof(GLPostingTarget).Assembly.Location), "GLPostingService.xml"));
+            settings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GLPostingService.xml"));
             foreach (XmlElement account in settings.SelectNodes("//Chart/Account"))
             {
                 _activeAccounts[account.GetAttribute("Id")] = account.GetAttribute("Inactive") != "true";

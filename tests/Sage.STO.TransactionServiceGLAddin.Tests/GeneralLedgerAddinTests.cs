@@ -48,6 +48,7 @@ namespace Sage.STO.TransactionServiceGLAddin.Tests
             Assert.Equal("1000", ((XmlElement)transaction.SelectSingleNode("Credit")).GetAttribute("Account"));
             Assert.Empty(_userMessages.Messages);
             _addin.ReleaseSchema(GltConstants.FileAbbr, _session);
+            File.Delete((string)_session.GetValue("RecapPath"));
         }
 
         [Fact]
@@ -73,6 +74,7 @@ namespace Sage.STO.TransactionServiceGLAddin.Tests
             Assert.Equal("Account 6900 is inactive.", Results.allWarningsString);
             Assert.Equal("1", Results.warningMessages[0].level);
             Assert.True(File.Exists((string)_session.GetValue("RecapPath")));
+            File.Delete((string)_session.GetValue("RecapPath"));
             Assert.Equal(new[] { TaskSession.WarningMessageId + ": Account 6900 is inactive." }, _userMessages.Messages.ToArray());
         }
 

@@ -134,8 +134,8 @@ namespace Sage.Business.CRE.GeneralLedger.CommonServices
 
       string mtdXml = _mtdMessageTemplate;
       // Placeholders in order: message id, database folder, license name, license id, user id and
-      // encrypted password.
-      string mtdModified = string.Format(mtdXml, messageId, this._dataFolder, this._libraryLicenseName, this._libraryLicenseId, _info.UserId, _info.EncryptedPassword);
+      // encrypted password, each escaped for the XML attribute.
+      string mtdModified = string.Format(mtdXml, Array.ConvertAll(new string[] { messageId, this._dataFolder, this._libraryLicenseName, this._libraryLicenseId, _info.UserId, _info.EncryptedPassword }, System.Security.SecurityElement.Escape));
 
       mtd.Xml = mtdModified;
 
