@@ -59,10 +59,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to (#additionalDetailsHtml#);$\line\line\tx210\tk3528\pardirnatural\pardeftab720\ql\qnatural
-        ///$
-        ///{\f0\b\fs26 \cf0 Details}\line\line
-        ///(#nameValueTableHtml#);.
+        ///   Looks up a localized string similar to &lt;tr&gt;&lt;td class="caption"&gt;&lt;/td&gt;&lt;td&gt;&lt;a href="ssv://additionalinformation/{Item}"&gt;{AdditionalDetailsCaption}&lt;/a&gt;&lt;/td&gt;&lt;/tr&gt;.
         /// </summary>
         internal static string AdditionalDetailsHtmlFragment {
             get {
@@ -80,11 +77,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \tx210\tk3528\pardirnatural\pardeftab720\ql\qnatural
-        ///
-        ///{\f0\b\fs24 \cf0 Resolution\line
-        ///}{\f0\fs24 \cf0 \line
-        ///The diagnostic check was unable to resolve the problem. The following options are available:.
+        ///   Looks up a localized string similar to &lt;tr&gt;&lt;td class="caption"&gt;{ResolutionCaption}&lt;/td&gt;&lt;td&gt;{Resolution}&lt;/td&gt;&lt;/tr&gt;.
         /// </summary>
         internal static string CheckFailedAdditionalHtmlFragment {
             get {
@@ -93,11 +86,8 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \tx210\tk3528\pardirnatural\pardeftab720\ql\qnatural
-        ///
-        ///{\f0\b\fs24 \cf0 Resolution\line
-        ///}{\f0\fs24 \cf0 \line
-        ///The diagnostic check found a problem and requires administrator privileges to resolve it. The following options are available:.
+        ///   Looks up a localized string similar to &lt;tr&gt;&lt;td class="caption"&gt;{ResolutionCaption}&lt;/td&gt;&lt;td&gt;{Resolution}&lt;/td&gt;&lt;/tr&gt;
+        ///&lt;tr&gt;&lt;td class="caption"&gt;&lt;/td&gt;&lt;td&gt;{FixImageHtmlFragment}&lt;a href="ssv://fixproblem/{Item}"&gt;{FixProblemCaption}&lt;/a&gt;&lt;/td&gt;&lt;/tr&gt;.
         /// </summary>
         internal static string CheckFailedFixableAdditionalHtmlFragment {
             get {
@@ -115,7 +105,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .*\.dll$.
+        ///   Looks up a localized string similar to *.dll.
         /// </summary>
         internal static string DllFileSpec {
             get {
@@ -124,7 +114,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {\cf1 \cell}{\cf1 \cell}{\cf1 \cell}{\cf1 \cell}{\cf1 \cell}.
+        ///   Looks up a localized string similar to &lt;tr&gt;&lt;td class="caption"&gt;&amp;#160;&lt;/td&gt;&lt;td&gt;&lt;/td&gt;&lt;/tr&gt;.
         /// </summary>
         internal static string EmptyRowHtmlFragment {
             get {
@@ -133,7 +123,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {\*\shppict {\pict{\*\picprop\shplid1028{\sp{\sn wzDescription}{\sv happyface}}{\sp{\sn posv}{\sv 0}}{\sp{\sn wzPositionVertRelTo}{\sv 1}}{\sp{\sn posrelh}{\sv 0}}{\sp{\sn fBehindDocument}{\sv 0}}}\picscalex100\picscaley100\picw800\pich800\picwgoal450\pichgoal450\wmetafile8\bliptag-1887150942\blipupi-35\yxklmgoamlphofnlahaikaakejghonlbknknlakebknojhfpjgbdpjhfgdejhhnnknchjgkphhmooggncikpnmiemolglcmjokklajgpgmkephjlnadpboakpffghmfbpffjhkachpeafdepgopcidhddapiamjceolkhjppadlfkm...
+        ///   Looks up a localized string similar to &lt;img src="{BitmapSource}" width="16" height="16" alt="" style="vertical-align: middle;" /&gt;.
         /// </summary>
         internal static string ImageHtmlFragment {
             get {
@@ -142,9 +132,8 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \margl1440\margr1440\vieww12560\viewh15960\viewkind0
-        ///{\intbl}
-        ///(#instructions#);.
+        ///   Looks up a localized string similar to &lt;html&gt;&lt;head&gt;&lt;style&gt;body { font-family: '{FontFamilyName}'; font-size: {FontSizeInPoints}pt; background-color: #{ControlBackgroundColor}; margin: 2px; }&lt;/style&gt;&lt;/head&gt;
+        ///&lt;body&gt;{Message}&lt;/body&gt;&lt;/html&gt;.
         /// </summary>
         internal static string InstructionHtmlDocument {
             get {
@@ -153,9 +142,9 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {\b\fs24 \cf0 \line
-        ///\line
-        ///(#message#)}.
+        ///   Looks up a localized string similar to &lt;tr&gt;&lt;td class="caption"&gt;{MessageCaption}&lt;/td&gt;&lt;td&gt;{Message}&lt;/td&gt;&lt;/tr&gt;
+        ///{AdditionalHtml}
+        ///{AdditionalDetails}.
         /// </summary>
         internal static string MessageHtmlFragment {
             get {
@@ -164,20 +153,13 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \margl1440\margr1440\vieww12560\viewh15060\viewkind0
-        ///{\intbl}
-        ///{\trowd\clvertalc \cellx180 \cellx810 \cellx5580 \cellx7380 \cellx8280 \cellx9180 
-        ///(#summaryRows#)
-        ///{\pard\intbl\li90\ri115\zerofill \b\fs24 \cf0 Check\cell}
-        ///{\pard\intbl\li65\ri115 \b\fs24 \cf0 Category\cell}
-        ///{\pard\intbl\li40\ri115 \b\fs24 \cf0 Title\cell}
-        ///{\pard\intbl\li115\ri115 \b\fs24 \cf0 Status\cell}
-        ///{\pard\intbl\li40\ri115 \b\fs24 \cf0 Log Message\cell}
-        ///{\pard\intbl\li40\ri115 \b\fs24 \cf0 Fixes?\cell}
-        ///
-        ///\pard\intbl\row}
-        ///\pard\intbl
-        ///(#detailRows#);.
+        ///   Looks up a localized string similar to &lt;html&gt;&lt;head&gt;&lt;style&gt;body { font-family: '{FontFamilyName}'; font-size: {FontSizeInPoints}pt; background-color: #{WindowBackgroundColor}; } td { font-size: {FontSizeInPoints}pt; vertical-align: top; } td.caption { width: {Column1Width}px; height: {Column1Height}px; font-weight: bold; }&lt;/style&gt;&lt;/head&gt;
+        ///&lt;body&gt;&lt;table&gt;
+        ///&lt;tr&gt;&lt;td class="caption"&gt;{AreaCaption}&lt;/td&gt;&lt;td&gt;{Area}&lt;/td&gt;&lt;/tr&gt;
+        ///&lt;tr&gt;&lt;td class="caption"&gt;{StatusCaption}&lt;/td&gt;&lt;td&gt;{ResultImageHtmlFragment} {Status}&lt;/td&gt;&lt;/tr&gt;
+        ///{EmptyRow}
+        ///{AdditionalHtml}
+        ///&lt;/table&gt;&lt;/body&gt;&lt;/html&gt;.
         /// </summary>
         internal static string ResultHtmlDocument {
             get {
@@ -186,7 +168,12 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to cell\pard\intbl(#filename#)\lastpgph;cell\intbl;cell\pard\intbl(#filecheckdetails#)\lastpgph;cell\intbl;cell\intbl;cell\intbl;(#filestatus#)\trowd;.
+        ///   Looks up a localized string similar to &lt;div class="check"&gt;&lt;h3&gt;&lt;a name="{Bookmark}"&gt;{CheckTitle}&lt;/a&gt;&lt;/h3&gt;
+        ///&lt;table&gt;&lt;tr&gt;&lt;td&gt;&lt;b&gt;{StatusCaption}&lt;/b&gt;&lt;/td&gt;&lt;td&gt;{StatusHtmlFragment}&lt;/td&gt;&lt;/tr&gt;
+        ///&lt;tr&gt;&lt;td&gt;&lt;b&gt;{MessageCaption}&lt;/b&gt;&lt;/td&gt;&lt;td&gt;{Message}&lt;/td&gt;&lt;/tr&gt;
+        ///&lt;tr&gt;&lt;td&gt;&lt;b&gt;{ResolutionCaption}&lt;/b&gt;&lt;/td&gt;&lt;td&gt;{Resolution}&lt;/td&gt;&lt;/tr&gt;&lt;/table&gt;
+        ///&lt;h4&gt;{AdditionalInformationCaption}&lt;/h4&gt;{AdditionalInformation}&lt;/div&gt;
+        ///{NextCheckDetails}.
         /// </summary>
         internal static string ResultsFileCheckDetailsHtmlFragment {
             get {
@@ -195,7 +182,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to (#nameValueTableHtml#)\pard\intbl\_;.
+        ///   Looks up a localized string similar to &lt;div class="check"&gt;&lt;h3&gt;&lt;a name="{Bookmark}"&gt;{CheckTitle}&lt;/a&gt;&lt;/h3&gt;&lt;p&gt;{Message}&lt;/p&gt;&lt;/div&gt;.
         /// </summary>
         internal static string ResultsFileErrorLogCheckDetailsHtmlFragment {
             get {
@@ -204,7 +191,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {\pard\intbl\li21\ri135\zerofill \b0 \cf0 \cell}\b0 {\pard\intbl\li135\ri135 \b0 \cf0 \cell}\b0 {\pard\intbl\li135\ri135\qc \b0 \cf0 (#checkcount#)\cell}\b0 {\pard\intbl\li135\ri135\qc \b0 \cf0 (#failurecount#)\cell}\b0 {\pard\intbl\li135\ri135 \b0 \cf0 (#logmessage#)\cell}\b0 {\pard\intbl\li135\ri135 \b0 \cf0 (#fixcount#)\cell}\b0 \pard\intbl\row}\pard\intbl.
+        ///   Looks up a localized string similar to &lt;tr class="errorlog"&gt;&lt;td&gt;&lt;a href="#{Bookmark}"&gt;{CheckTitle}&lt;/a&gt;&lt;/td&gt;&lt;td&gt;&lt;/td&gt;&lt;/tr&gt;.
         /// </summary>
         internal static string ResultsFileErrorLogSummaryRowHtmlFragment {
             get {
@@ -213,7 +200,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {\cf1 Failed}.
+        ///   Looks up a localized string similar to &lt;span class="failed"&gt;{Status}&lt;/span&gt;.
         /// </summary>
         internal static string ResultsFileFailedStatusHtmlFragment {
             get {
@@ -222,17 +209,18 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \margl1440\margr1440\vieww12560\viewh15060\viewkind0
-        ///\cf1 \ul \ulc1 \strokec1 \li90
-        ///\pard file://(#logpath#)
-        ///\pard \ulnone\strokec1
-        ///\intbl
-        ///{\pard\intbl \b\cf0 Global Check Results\cell\intbl\lastpgph}
-        ///\pard\intbl
-        ///(#summary#)
-        ///\pard\intbl
-        ///(#details#)
-        ///\pard .
+        ///   Looks up a localized string similar to &lt;!DOCTYPE html&gt;
+        ///&lt;!-- saved from url=({MOTWUriLength}){MOTWUri} --&gt;
+        ///&lt;html&gt;&lt;head&gt;&lt;meta charset="utf-8" /&gt;&lt;title&gt;{ResultsFileTitle}&lt;/title&gt;
+        ///&lt;style&gt;body { font-family: sans-serif; font-size: 10pt; background-color: #{ControlBackgroundColor}; } table.summary td { border: 1px solid #999999; padding: 2px 6px; } .failed { color: #C00000; font-weight: bold; } .succeeded { color: #008000; } div.check { margin-top: 16px; }&lt;/style&gt;&lt;/head&gt;
+        ///&lt;body&gt;&lt;h1&gt;{ResultsFileTitle}&lt;/h1&gt;
+        ///&lt;p&gt;{ResultsFileScanComplete}&lt;/p&gt;
+        ///&lt;h2&gt;{ResultsFileSummaryHeader}&lt;/h2&gt;
+        ///&lt;table class="summary"&gt;
+        ///{NextSummaryRow}
+        ///&lt;/table&gt;
+        ///{NextCheckDetails}
+        ///&lt;/body&gt;&lt;/html&gt;.
         /// </summary>
         internal static string ResultsFileHtmlDocument {
             get {
@@ -241,7 +229,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {{\cf2 Succeeded}}.
+        ///   Looks up a localized string similar to &lt;span class="succeeded"&gt;{Status}&lt;/span&gt;.
         /// </summary>
         internal static string ResultsFileSucceededStatusHtmlFragment {
             get {
@@ -250,7 +238,8 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {{\pard\intbl\li21\ri135\zerofill \cf0 (#fileindex#)\cell}{\pard\intbl\li135\ri135 \cf0 (#file#)\cell}{\pard\intbl\li135\ri135 \cf0 (#checkcount#)\cell}{\pard\intbl\li135\ri135 \cf0 (#failurecount#)\cell}{\pard\intbl\li135\ri135 \cf0 (#logmessage#)\cell}{\pard\intbl\li135\ri135 \cf0 (#fixcount#)\cell}\pard\intbl\row}.
+        ///   Looks up a localized string similar to &lt;tr class="result"&gt;&lt;td&gt;&lt;a href="#{Bookmark}"&gt;{CheckTitle}&lt;/a&gt;&lt;/td&gt;&lt;td&gt;{StatusHtmlFragment}&lt;/td&gt;&lt;/tr&gt;
+        ///{NextSummaryRow}.
         /// </summary>
         internal static string ResultsFileSummaryRowHtmlFragment {
             get {
@@ -268,8 +257,8 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to \margl720\margr720\vieww12560\viewh15060\viewkind0
-        ///\tx0\tx4320\tx8640{\cf0\fs24 Running Sage Diagnostics.\line The window will update with the results of each test, and provided any problems can be fixed, it will attempt to fix them.\line \line \line }.
+        ///   Looks up a localized string similar to &lt;html&gt;&lt;head&gt;&lt;style&gt;body { font-family: '{FontFamilyName}'; font-size: {FontSizeInPoints}pt; background-color: #{WindowBackgroundColor}; }&lt;/style&gt;&lt;/head&gt;
+        ///&lt;body&gt;&lt;p&gt;Running Sage Diagnostics. The window will update with the results of each test, and provided any problems can be fixed, it will attempt to fix them.&lt;/p&gt;{Message}&lt;/body&gt;&lt;/html&gt;.
         /// </summary>
         internal static string StartScanHtmlDocument {
             get {

@@ -163,7 +163,7 @@ namespace Sage.Environment.Verification.Internal
                                 // administrator.
                                 if (!string.IsNullOrEmpty(_imageManager.UACShieldFileName))
                                 {
-                                    if (systemCheckResult.FailureInfo.ProblemFixerInfo.ElevationRequirement == ElevationRequirement.ElevationRequiredToEnact
+                                    if (systemCheckResult.FailureInfo.ProblemFixerInfo.ElevationRequirement == ElevationRequirement.RequiresElevation
                                         && !Program.IsAdmin)
                                 {
                                         result = result.Replace("{FixProblemCaption}", Strings.Details_FixProblem);

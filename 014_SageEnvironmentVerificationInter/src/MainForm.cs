@@ -589,7 +589,7 @@ namespace Sage.Environment.Verification.Internal
                             List<SystemCheckInfo> collection = new List<SystemCheckInfo>(_systemCheckInfo);
                             // Selects and scrolls to the first failed check. The result is -1 when
                             // no result is marked Failed, and then the selection is left alone.
-                            int index = collection.FindIndex(delegate(SystemCheckInfo systemCheckInfo) { return systemCheckInfo != null && systemCheckInfo.SystemCheckResult != null && systemCheckInfo.SystemCheckResult.ResultCode == SystemCheckResultCode.Failed; });
+                            int index = collection.FindIndex(delegate(SystemCheckInfo systemCheckInfo) { return systemCheckInfo != null && systemCheckInfo.SystemCheckResult != null && systemCheckInfo.SystemCheckResult.ResultCode == SystemCheckResultCode.FailedCheck; });
                             if (index != -1)
                             {
                                 _dataGridView.Rows[index].Selected = true;
@@ -666,7 +666,7 @@ namespace Sage.Environment.Verification.Internal
                         // A message supplied by the fixer replaces the standard status text.
                         if (result.UserMessageOverride == null)
                         {
-                            if (result.Status == ProblemFixerStatus.Succeeded)
+                            if (result.Status == ProblemFixerStatus.Fixed)
                             {
                                 messageToDisplay = Strings.MessageBox_ProblemFixerSucessResult;
                             }
@@ -690,7 +690,7 @@ namespace Sage.Environment.Verification.Internal
                         _progressToolStripStatusLabel.Text = Strings.StatusLine_OperationHalted;
 
                         // Write to the error log.
-                        Program.WriteErrorLogException( _systemCheckEngine.LastException );
+                        Program.WriteErrorLogException(_problemFixerEngine.LastException);
                         break;
                     case EngineStopCondition.Aborted:
                         _progressToolStripStatusLabel.Text = Strings.StatusLine_OperationCancelled;

@@ -404,7 +404,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to M/d/yyyy h.mm.ss tt.
+        ///   Looks up a localized string similar to M-d-yyyy h.mm.ss tt.
         /// </summary>
         internal static string ResultsFile_DateTimeFormat {
             get {
@@ -413,7 +413,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}\Logs\SageSystemChecker_{1}-{2}.results.
+        ///   Looks up a localized string similar to SageSystemChecker_{0}.results.
         /// </summary>
         internal static string ResultsFile_FilenameFormat {
             get {
@@ -539,7 +539,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to COMPLETED (fix complete). {0} check(s) found critical problems and {1} check(s) found serious problems..
+        ///   Looks up a localized string similar to COMPLETED. Scan finished at {0}..
         /// </summary>
         internal static string StatusLine_ScanCompleteFormat {
             get {
@@ -548,7 +548,7 @@ namespace Sage.Environment.Verification.Internal {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to COMPLETED (fixes applied). {0} fix(es) applied, {1} check(s) found critical problems and {2} check(s) found serious problems..
+        ///   Looks up a localized string similar to COMPLETED (fixes applied). Scan finished at {0}; {1} fix(es) applied..
         /// </summary>
         internal static string StatusLine_ScanCompleteWithFixesFormat {
             get {

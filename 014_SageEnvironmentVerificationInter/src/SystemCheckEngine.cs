@@ -101,8 +101,8 @@ namespace Sage.Environment.Verification.Internal
       {
          ISystemCheckResult resultOfSystemCheck = RemoteHost.ExecuteSystemCheckRemotely(executionContextInfo.SystemCheck, argumentProvider);
 
-         if ((resultOfSystemCheck.ResultCode == SystemCheckResultCode.Fail ||
-            resultOfSystemCheck.ResultCode == SystemCheckResultCode.Warning) && 
+         if ((resultOfSystemCheck.ResultCode == SystemCheckResultCode.FailedCheck ||
+            resultOfSystemCheck.ResultCode == SystemCheckResultCode.SoftErrorEncountered) && 
             resultOfSystemCheck.FailureInfo != null && resultOfSystemCheck.FailureInfo.ProblemFixerInfo != null)
          {
             resultOfSystemCheck = ApplyAutoFix(executionContextInfo, argumentProvider, resultOfSystemCheck);
@@ -165,7 +165,7 @@ namespace Sage.Environment.Verification.Internal
 
                      break;
                   }
-                  case ProblemFixerStatus.PartiallyFixed:
+                  case ProblemFixerStatus.RebootRequired:
                   {
                      executionContextInfo.IncrementFixesSucceededCount();
                      executionContextInfo.RestartRequired = true;
@@ -199,11 +199,11 @@ namespace Sage.Environment.Verification.Internal
          if (subscriber != null)
          {
             // Fire the event (only once).
-            if (e.State == SystemCheckState.CheckFinished && e.SystemCheckResult.ResultCode == SystemCheckResultCode.Fail)
+            if (e.State == SystemCheckState.CheckFinished && e.SystemCheckResult.ResultCode == SystemCheckResultCode.FailedCheck)
             {
                IncrementFailureCount();
             }
-            if (e.State == SystemCheckState.CheckFinished && e.SystemCheckResult.ResultCode == SystemCheckResultCode.Warning)
+            if (e.State == SystemCheckState.CheckFinished && e.SystemCheckResult.ResultCode == SystemCheckResultCode.SoftErrorEncountered)
             {
                IncrementSoftErrorCount();
             }

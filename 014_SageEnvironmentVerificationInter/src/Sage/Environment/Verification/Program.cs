@@ -200,11 +200,9 @@ namespace Sage.Environment.Verification {
                         }
                         break;
 
-                    case EngineStopCondition.Disposed:
                     // Every abnormal stop shares one handling path: an UnexpectedError exit code,
                     // two event log entries, and a partial results file.
-                    case EngineStopCondition.GeeeException:
-                    case EngineStopCondition.UnexpectedException: {
+                    case EngineStopCondition.UnexpectedErrorOccurred: {
                             // unexpected error.
                             Environment.ExitCode = Convert.ToInt32(ExitCode.UnexpectedError, CultureInfo.InvariantCulture);
                             WriteErrorLogMessage(
