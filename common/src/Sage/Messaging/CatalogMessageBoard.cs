@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Reflection;
 using System.Security;
 using System.Threading;
 using System.Xml;
@@ -55,7 +56,8 @@ namespace Sage.Messaging
             }
             catch (Exception error)
             {
-                return Failed(LocalMessageBoard.TargetFailedErrorCode, error.Message);
+                // A target whose constructor throws is reported with that exception's message.
+                return Failed(LocalMessageBoard.TargetFailedErrorCode, (error is TargetInvocationException ? error.InnerException : error).Message);
             }
         }
 
