@@ -15,12 +15,12 @@ namespace Sage.PEP.ClientWrapper.Tests
 {
     /// <summary>
     /// Runs the client wrapper as its users do (mono, command-line switches) against a listener on 127.0.0.1.
-    /// Mono's machine registry is pointed at a folder of these tests, so the real settings stay untouched.
+    /// Mono's machine registry is pointed at a folder beside the tests, so the real settings stay untouched.
     /// </summary>
     public class PEPClientWrapperTests : IDisposable
     {
         private const string Key = @"SOFTWARE\Timberline\General";
-        private static readonly string Root = Path.Combine(Path.GetTempPath(), "pep-tests-" + Guid.NewGuid().ToString("N"));
+        private static readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PEPTests");
 
         private readonly string dataDirectory = Path.Combine(Root, Guid.NewGuid().ToString("N"));
         private readonly HttpListener listener = new HttpListener();
@@ -31,7 +31,6 @@ namespace Sage.PEP.ClientWrapper.Tests
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Root, "registry"));
             Environment.SetEnvironmentVariable("MONO_IOMAP", "all");
-            AppDomain.CurrentDomain.ProcessExit += delegate { Directory.Delete(Root, true); };
         }
 
         public PEPClientWrapperTests()
@@ -49,6 +48,7 @@ namespace Sage.PEP.ClientWrapper.Tests
         public void Dispose()
         {
             listener.Close();
+            Directory.Delete(dataDirectory, true);
         }
 
         private string Marker => Path.Combine(dataDirectory, "PEPInProgress.txt");
