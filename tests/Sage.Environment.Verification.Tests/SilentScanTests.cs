@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Sage.Environment.Verification.Tests
 {
+    [Collection("Verifier")]
     public class SilentScanTests
     {
         private static readonly Lazy<string> _scanFolder = new Lazy<string>(CreateScanFolder);

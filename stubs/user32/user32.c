@@ -1,0 +1,68 @@
+/*
+ * Stand-in for user32.dll (the Windows window manager) under Mono on Linux, built as libuser32.so and
+ * mapped with <dllmap dll="user32.dll" ...> in the calling program's .config. There are no Win32 windows
+ * here: the calls keep the foreground and active window handles in this process and report the calling
+ * thread as the thread of every window.
+ */
+#define _GNU_SOURCE
+#include <stddef.h>
+#include <stdint.h>
+#include <unistd.h>
+#include <sys/syscall.h>
+
+typedef void *HWND;
+
+/* FlashWindowEx's FLASHWINFO as the System Verifier (014) declares it. */
+typedef struct {
+    uint16_t cbSize;
+    HWND hwnd;
+    uint32_t dwFlags;
+    uint16_t uCount;
+    uint32_t dwTimeout;
+} FLASHWINFO;
+
+static HWND foreground_window;
+static HWND active_window;
+
+/* Nothing flashes; returns whether the window was the active one before the call. */
+int16_t FlashWindowEx(FLASHWINFO *pfwi)
+{
+    if (pfwi == NULL || pfwi->cbSize != sizeof(FLASHWINFO))
+        return 0;
+    return pfwi->hwnd != NULL && pfwi->hwnd == active_window;
+}
+
+HWND GetForegroundWindow(void)
+{
+    return foreground_window;
+}
+
+int32_t SetForegroundWindow(HWND window)
+{
+    if (window == NULL)
+        return 0;
+    foreground_window = window;
+    return 1;
+}
+
+HWND SetActiveWindow(HWND window)
+{
+    HWND previous = active_window;
+    active_window = window;
+    return previous;
+}
+
+int32_t GetWindowThreadProcessId(HWND window, int32_t *process_id)
+{
+    (void)window;
+    if (process_id != NULL)
+        *process_id = (int32_t)getpid();
+    return (int32_t)syscall(SYS_gettid);
+}
+
+/* All windows share this process's input state, so attaching always succeeds. */
+int32_t AttachThreadInput(int32_t id_attach, int32_t id_attach_to, int32_t attach)
+{
+    (void)attach;
+    return id_attach != id_attach_to;
+}
