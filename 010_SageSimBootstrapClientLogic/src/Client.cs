@@ -144,8 +144,9 @@ namespace Sage.Sim.BootstrapClient.Logic
             bool result = false;
             try
             {
-                // Determine the local location to download the installer to
-                string tempPath = @"c:\";
+                // Determine the local location to download the installer to: the root of the
+                // local drive (c:\ on Windows, / on Linux)
+                string tempPath = Path.GetPathRoot(Path.GetTempPath());
                 string downLoadFolder = Path.Combine(tempPath, "STOSim");
                 if (!Directory.Exists(downLoadFolder))
                 {
@@ -180,7 +181,7 @@ namespace Sage.Sim.BootstrapClient.Logic
         /// the result of the method</param>
         public static void Install(out string description)
         {
-            string tempPath = Path.Combine(@"c:\", "STOSim");
+            string tempPath = Path.Combine(Path.GetPathRoot(Path.GetTempPath()), "STOSim");
             string localPath = Path.Combine(tempPath, "20Sim.exe");
             if (File.Exists(localPath))
             {

@@ -148,7 +148,7 @@ namespace Sage.Sim.BootstrapClient.Service
         {
             if (_updatesTimer != null)
             {
-                _updatesTimer.Change(TimerInterval, TimerInterval);
+                _updatesTimer.Change(Timeout.Infinite, Timeout.Infinite);
             }
         }
 
