@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using Sage.Services;
-using Sage.Services.Core;
-using Sage.Services.Log;
-using Sage.Common.Syndication;
 using System.Runtime.InteropServices;
 
 namespace Sage.UI.AppShell

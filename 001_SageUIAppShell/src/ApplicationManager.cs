@@ -578,7 +578,7 @@ namespace Sage.UI.AppShell
                 // State saving is enabled only after a complete load, so a partial startup never
                 // overwrites saved state.
                 ShellStateManager.AllowAppStateSaving = true;
-                ((IAppShell)_hostWindow).StatusBar.Visible = false;
+                ((IAppShell)_hostWindow).StatusBar.Visible = _showStatusBar;
             }
             catch (Exception err)
             {
@@ -732,7 +732,7 @@ namespace Sage.UI.AppShell
                 object driverObject = TypeFactory.CreateObject(appDriverNode);
                 if (driverObject == null)
                 {
-                    string message = String.Format(Strings.FailedToCreateAppDriverFormat, appDriverNode.OuterXml);
+                    string message = String.Format(Strings.FailedToCreateAppDriverFormat, ((XmlElement)appDriverNode).GetAttribute(TypeFactory.ClassAttribute), ((XmlElement)appDriverNode).GetAttribute(TypeFactory.AssemblyAttribute));
                     EventLogger.WriteMessage("ShellApplicationManager", message, MessageType.Error);
                     throw new ApplicationException(message);
                 }
@@ -740,7 +740,7 @@ namespace Sage.UI.AppShell
                 _appDriver = driverObject as IAppDriver;
                 if (_appDriver == null)
                 {
-                    string message = String.Format(Strings.TypeDoesNotImplementIAppDriverFormat, appDriverNode.OuterXml);
+                    string message = String.Format(Strings.TypeDoesNotImplementIAppDriverFormat, ((XmlElement)appDriverNode).GetAttribute(TypeFactory.ClassAttribute), ((XmlElement)appDriverNode).GetAttribute(TypeFactory.AssemblyAttribute));
                     EventLogger.WriteMessage("ShellApplicationManager", message, MessageType.Error);
                     throw new ApplicationException(message);
                 }

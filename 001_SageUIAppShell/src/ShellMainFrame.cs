@@ -5,11 +5,8 @@ using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Sage.ApplicationShell.Services;
 using Sage.Diagnostics;
 using Sage.Drawing;
-using Sage.LS1.Core;
-using Sage.LS1.Messaging.Interfaces;
 
 public class ContentWindowCollection : MarshalByRefObject, Sage.UI.AppShell.Interfaces.IContentWindows, IEnumerable
 {

@@ -171,11 +171,11 @@ namespace Sage.UI.AppShell {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred while loading icons from directory {0}. Error: {1}..
+        ///   Looks up a localized string similar to Error occurred while adding icons to the image lists. Error: {0}..
         /// </summary>
         internal static string ErrorHasOccuredAddingIconsFormat {
             get {
-                // Takes two arguments, in order: the directory, then the error text.
+                // Takes one argument, the error text.
                 return ResourceManager.GetString("ErrorHasOccuredAddingIconsFormat", resourceCulture);
             }
         }
@@ -227,13 +227,12 @@ namespace Sage.UI.AppShell {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error occurred while initializing window {0} from assembly {1}. Error: {2}..
+        ///   Looks up a localized string similar to Error occurred while loading the snap-in windows. Error: {0}..
         /// </summary>
         internal static string ErrorOccuredLoadingSnapinWindowsFormat {
             get {
-                // Takes three arguments, in order: window, assembly, error. Example: ("Inbox",
-                // "Mail.dll", "timeout") gives "Error occurred while initializing window Inbox
-                // from assembly Mail.dll. Error: timeout.."
+                // Takes one argument, the error. Example: "timeout" gives "Error occurred while
+                // loading the snap-in windows. Error: timeout."
                 return ResourceManager.GetString("ErrorOccuredLoadingSnapinWindowsFormat", resourceCulture);
             }
         }

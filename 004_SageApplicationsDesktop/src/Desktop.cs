@@ -14,7 +14,6 @@ using Sage.Configuration;
 using Sage.Desktop;
 using Sage.UI.AppShell;
 using Sage.UI.CommonDialogs;
-using Sage.Application.Cultures;
 
 namespace Sage.Applications.Desktop
 {

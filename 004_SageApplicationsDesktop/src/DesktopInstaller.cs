@@ -16,7 +16,6 @@ using Sage.Desktop;
 
 using Sage.LinkedSourceCodeFiles;
 
-using Sage.Application.Cultures;
 
 namespace Sage.Applications.Desktop
 {

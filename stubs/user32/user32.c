@@ -66,3 +66,11 @@ int32_t AttachThreadInput(int32_t id_attach, int32_t id_attach_to, int32_t attac
     (void)attach;
     return id_attach != id_attach_to;
 }
+
+/* LockWindowUpdate (the shell, 001): Mono's window system repaints on its own, so painting is never
+   held; the call reports success as Windows does. */
+int32_t LockWindowUpdate(int32_t windowHandle)
+{
+    (void)windowHandle;
+    return 1;
+}
