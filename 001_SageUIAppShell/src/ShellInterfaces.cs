@@ -26,6 +26,7 @@ namespace Sage.UI.AppShell
         IContentWindows ContentWindows { get; }
         IImageManager ImageManager { get; }
         Control StatusBar { get; }
+        IToolBar ToolBar { get; }
     }
 
     /// <summary>

@@ -1,0 +1,103 @@
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Sage.UI.AppShell.Tests
+{
+    public class ShellTaskTests
+    {
+        [Fact]
+        public void TaskBarShowsTheDefaultTasksAndTheCatalogFolders()
+        {
+            using (ShellMainFrame shell = Shell.Open())
+            {
+                TreeView tree = ((TaskBar)shell.TaskBar).Tree;
+                Assert.Equal(new[] { "A" }, shell.TaskBar.Tasks.Select(t => t.ID));
+                Assert.Equal("Task A", tree.Nodes[0].Text);
+                TreeNode catalog = tree.Nodes[1];
+                Assert.Equal("Test Catalog", catalog.Text);
+                Assert.Equal(new[] { "Open", "Closed" }, catalog.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "Task A", "Task B" }, catalog.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(shell.ImageManager.IndexOfIcon("Unavailable"), catalog.Nodes[1].Nodes[0].ImageIndex);
+            }
+        }
+
+        [Fact]
+        public void RunningATaskShowsItsWindowAndASecondRunShowsTheOpenOne()
+        {
+            using (ShellMainFrame shell = Shell.Open())
+            {
+                Assert.True(shell.TaskBar.ExecuteTask("A"));
+                TestWindow window = (TestWindow)shell.CurrentContentWindow;
+                Assert.Same(shell.ContentWindows.ItemAt(0), window);
+                Assert.Equal(window.GetName(), shell.WindowName.Text);
+                Assert.True(window.Panel.Visible);
+                Assert.Same(shell, window.Panel.TopLevelControl);
+
+                Assert.True(shell.TaskBar.ExecuteTask("B"));
+                Assert.True(shell.TaskBar.ExecuteTask("A"));
+                Assert.Equal(2, shell.ContentWindows.Count);
+                Assert.Same(window, shell.CurrentContentWindow);
+                Assert.Equal(2, window.Shows);
+                Assert.False(((TestWindow)shell.ContentWindows.ItemAt(1)).Panel.Visible);
+            }
+        }
+
+        [Fact]
+        public void ClosingTheCurrentWindowShowsItsNeighbour()
+        {
+            using (ShellMainFrame shell = Shell.Open())
+            {
+                shell.TaskBar.ExecuteTask("B");
+                shell.TaskBar.ExecuteTask("A");
+                TestWindow a = (TestWindow)shell.CurrentContentWindow;
+                shell.CloseCurrentContentWindow();
+                Assert.Equal(1, a.Closes);
+                Assert.Null(a.Panel.Parent);
+                Assert.Equal("B", shell.ContentWindows.TaskForWindow(shell.CurrentContentWindow.ID).ID);
+                shell.CloseCurrentContentWindow();
+                Assert.Null(shell.CurrentContentWindow);
+                Assert.Equal(string.Empty, shell.WindowName.Text);
+            }
+        }
+
+        [Fact]
+        public void StartupTaskRunsOnceTheShellHasLoaded()
+        {
+            using (ShellMainFrame shell = Shell.Open("-st=B"))
+            {
+                Assert.Equal("B", shell.ContentWindows.TaskForWindow(shell.CurrentContentWindow.ID).ID);
+            }
+        }
+
+        [Fact]
+        public void TasksOfAFolderWhosePolicyIsFalseDoNotRun()
+        {
+            using (ShellMainFrame shell = Shell.Open())
+            {
+                Assert.False(shell.TaskBar.ExecuteTask("C"));
+                Assert.Equal(0, shell.ContentWindows.Count);
+            }
+        }
+
+        [Fact]
+        public void WindowStateSavedOnCloseIsRestored()
+        {
+            string file;
+            using (ShellMainFrame shell = Shell.Open())
+            {
+                shell.Bounds = new Rectangle(40, 50, 700, 500);
+                shell.ToolBarVisible = false;
+                file = shell.Manager.ApplicationFile;
+                shell.Close();
+            }
+            using (ShellMainFrame shell = new ShellMainFrame(new[] { file }))
+            {
+                Assert.Equal(new Size(700, 500), shell.Size);
+                Assert.Equal(new Point(40, 50), shell.Location);
+                Assert.False(shell.ToolBarVisible);
+            }
+        }
+    }
+}
