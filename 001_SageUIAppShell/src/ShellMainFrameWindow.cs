@@ -65,7 +65,10 @@ namespace Sage.UI.AppShell
         private static readonly string[] DefaultIconResources = { "New.ico", "TimberlineGeneric.ico", "OPENFOLD.ICO", "Web.ico", "Report.ico", "ReportsDim.ico", "ProhibitedDim.ico", "Close.ico", "CLSDFOLD.ICO" };
 
         private readonly string _id = Guid.NewGuid().ToString();
-        private readonly LocalMessageBoard _localMessageBoard = new LocalMessageBoard();
+        /// <summary>
+        /// The messaging host's board once it has started, so the parts of the process share it.
+        /// </summary>
+        private readonly LocalMessageBoard _localMessageBoard = MessagingHostProcessController.HostBoard ?? new LocalMessageBoard();
         private readonly ThemeManager _themeManager = new ThemeManager();
         private readonly ActiveTaskRegistry _activeTaskRegistry = new ActiveTaskRegistry();
         private readonly Hashtable _hostedControls = new Hashtable();

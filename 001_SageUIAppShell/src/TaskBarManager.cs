@@ -102,11 +102,6 @@ namespace Sage.UI.AppShell
             get { return _taskBar; }
         }
 
-        internal TaskBar TaskBarControl
-        {
-            get { return _taskBar; }
-        }
-
         public void InitializeCatalog()
         {
             INamedProperty application = _hostWindow.ApplicationProperties;

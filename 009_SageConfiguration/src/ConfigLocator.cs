@@ -60,14 +60,6 @@ namespace Sage.Configuration
         }
 
         /// <summary>
-        /// BaseVersionIndependentPath under the shared configuration folder.
-        /// </summary>
-        public static string VersionIndependentConfigurationFolder
-        {
-            get { return Combine(LibraryManager.SharedConfigLocation, _baseVersionIndependentPath); }
-        }
-
-        /// <summary>
         /// Joins a folder and a relative path written with either separator.
         /// </summary>
         internal static string Combine(string folder, string relativePath)

@@ -9,8 +9,10 @@
 #include <stdint.h>
 #include <unistd.h>
 #include <sys/syscall.h>
+#include <dlfcn.h>
 
 typedef void *HWND;
+typedef void *HICON;
 
 /* FlashWindowEx's FLASHWINFO as the System Verifier (014) declares it. */
 typedef struct {
@@ -73,4 +75,20 @@ int32_t LockWindowUpdate(int32_t windowHandle)
 {
     (void)windowHandle;
     return 1;
+}
+
+/* CopyIcon (the shell's image manager, 001): under Mono an icon handle is a GDI+ image of libgdiplus,
+   so the copy is a clone of that image, which the caller owns; NULL when it cannot be made. */
+HICON CopyIcon(HICON icon)
+{
+    static int (*clone_image)(void *, void **);
+    void *copy = NULL;
+    if (clone_image == NULL) {
+        void *gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY);
+        if (gdiplus != NULL)
+            *(void **)(&clone_image) = dlsym(gdiplus, "GdipCloneImage");
+    }
+    if (clone_image == NULL || icon == NULL || clone_image(icon, &copy) != 0)
+        return NULL;
+    return copy;
 }

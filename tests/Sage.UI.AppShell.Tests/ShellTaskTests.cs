@@ -99,5 +99,20 @@ namespace Sage.UI.AppShell.Tests
                 Assert.False(shell.ToolBarVisible);
             }
         }
+
+        [Fact]
+        public void AddedIconsFollowTheDefaultIconsAndKeepTheirFirstIndex()
+        {
+            using (ShellMainFrame shell = Shell.Open())
+            using (Icon icon = new Icon(typeof(ShellMainFrame).Assembly.GetManifestResourceStream("Sage.UI.AppShell.Res.Web.ico")))
+            {
+                int index = shell.ImageManager.AddIconToImageList("Extra", icon.Handle);
+                Assert.Equal(9, index);
+                Assert.Equal(10, shell.SmallImages.Images.Count);
+                Assert.Equal(index, shell.ImageManager.AddIconToImageList("Extra", icon.Handle));
+                Assert.Equal(index, shell.ImageManager.IndexOfIcon("Extra"));
+                Assert.Equal(32, ((Sage.Drawing.IIconStore)shell.ImageManager).GetLargeIcon(index).Width);
+            }
+        }
     }
 }
