@@ -27,6 +27,7 @@ namespace Sage.UI.AppShell
         IImageManager ImageManager { get; }
         Control StatusBar { get; }
         IToolBar ToolBar { get; }
+        IGlobalDataStore GlobalDataStore { get; }
     }
 
     /// <summary>

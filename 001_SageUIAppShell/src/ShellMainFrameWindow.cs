@@ -71,6 +71,7 @@ namespace Sage.UI.AppShell
         private readonly LocalMessageBoard _localMessageBoard = MessagingHostProcessController.HostBoard ?? new LocalMessageBoard();
         private readonly ThemeManager _themeManager = new ThemeManager();
         private readonly ActiveTaskRegistry _activeTaskRegistry = new ActiveTaskRegistry();
+        private readonly GlobalDataStore _globalDataStore = new GlobalDataStore();
         private readonly Hashtable _hostedControls = new Hashtable();
         private readonly Hashtable _loadedWindows = new Hashtable();
         private ImageList _smallImages;
@@ -120,6 +121,7 @@ namespace Sage.UI.AppShell
         public IImageManager ImageManager { get { return _imageManager; } }
         public Control StatusBar { get { return _statusBar; } }
         public IToolBar ToolBar { get { return _toolBar; } }
+        public IGlobalDataStore GlobalDataStore { get { return _globalDataStore; } }
         public ThemeManager ThemeManager { get { return _themeManager; } }
         public DockingManager DockingManager { get { return _dockingManager; } }
         public INamedProperty ApplicationProperties { get { return _applicationManager; } }

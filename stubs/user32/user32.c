@@ -92,3 +92,14 @@ HICON CopyIcon(HICON icon)
         return NULL;
     return copy;
 }
+
+/* PostMessage (012's "What's This?" button posts WM_SYSCOMMAND/SC_CONTEXTHELP to its form): Mono's windows
+   take no Win32 messages, so the message is accepted for a window handle, as Windows answers a post to a
+   live window, and not delivered. */
+int32_t PostMessage(HWND window, uint32_t message, intptr_t wParam, intptr_t lParam)
+{
+    (void)message;
+    (void)wParam;
+    (void)lParam;
+    return window != NULL;
+}

@@ -1,0 +1,16 @@
+namespace Sage.STO.DMTasks {
+   using Sage.Diagnostics;
+   using Sage.UI.AppShell;
+
+   /// <summary>
+   /// The document-management settings of a shell, as its DM policies hold them.
+   /// </summary>
+   public class DMSettings {
+      private readonly IAppShell _appshell;
+
+      public DMSettings(IAppShell appshell) {
+         ArgumentValidator.ValidateNonNullReference(appshell, "appshell", "DMSettings");
+         _appshell = appshell;
+      }
+   }
+}

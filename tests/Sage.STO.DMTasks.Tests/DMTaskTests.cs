@@ -1,0 +1,169 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Sage.Messaging;
+using Sage.STO.DMSecurityManager;
+using Sage.UI.AppShell;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Sage.STO.DMTasks.Tests
+{
+    public class DMTaskTests
+    {
+        private const string TaskId = "DMSecurityMigration";
+        private static readonly int ProcessId = Process.GetCurrentProcess().Id;
+
+        /// <summary>
+        /// The Desktop's shipped configuration in a fresh configuration parent folder, with the DM back end's
+        /// availability settings; the shell loads its application file.
+        /// </summary>
+        private static ShellMainFrame OpenDesktop(string documentVault = "Available", string serviceHost = "Available")
+        {
+            string parent = Path.Combine(Path.GetTempPath(), "dmtest-" + Guid.NewGuid().ToString("N"));
+            string config = Path.Combine(parent, "Config");
+            foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), "*", SearchOption.AllDirectories))
+            {
+                string target = config + file.Substring(file.IndexOf(Path.DirectorySeparatorChar + "Config" + Path.DirectorySeparatorChar) + 7);
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            string server = Path.Combine(config, "Document Management", "Server.xml");
+            File.WriteAllText(server, File.ReadAllText(server).Replace(">Available</Value>\n    <Value Name=\"ServiceHost\">Available<",
+                ">" + documentVault + "</Value>\n    <Value Name=\"ServiceHost\">" + serviceHost + "<"));
+            Environment.SetEnvironmentVariable("LIBRARY_MANIFEST_PARENT_FOLDER", parent);
+            return new ShellMainFrame(new[] { Path.Combine(config, "Common Desktop", "Version 2.0", "ApplicationSettings.tmbs") });
+        }
+
+        private static DmSecurityMigrationWizard Wizard(ShellMainFrame shell)
+        {
+            return (DmSecurityMigrationWizard)Control.FromHandle((IntPtr)shell.CurrentContentWindow.GetWindow());
+        }
+
+        [Fact]
+        public void RunningTheTaskRegistersItAndOpensTheWizardInTheShell()
+        {
+            using (ShellMainFrame shell = OpenDesktop())
+            {
+                Assert.True(shell.TaskBar.ExecuteTask(TaskId));
+                Assert.Equal(TaskId, shell.ActiveTaskRegistry.Find(TaskId, ProcessId).Task.ID);
+                Assert.Equal(TaskId, shell.ContentWindows.TaskForWindow(shell.CurrentContentWindow.ID).ID);
+                Assert.Same(shell, Wizard(shell).TopLevelControl);
+                ((IMessageTarget)shell.CurrentContentWindow).ReceiveMessage(new MessageTypeDescriptor("DM_WHATS_THIS_HELP").Xml, null);
+
+                Assert.True(shell.TaskBar.ExecuteTask(TaskId));
+                Assert.Equal(1, shell.ActiveTaskRegistry.Count);
+                Assert.Equal(1, shell.ContentWindows.Count);
+            }
+        }
+
+        private class FailingTarget : IMessageTarget
+        {
+            public void ReceiveMessage(string xmlTypeDescriptor, object argument)
+            {
+                throw new InvalidOperationException("Vault &lt;Main&gt; refused the task.");
+            }
+        }
+
+        [Fact]
+        public void AnErrorAnswerToTaskStartIsShownAndNothingRuns()
+        {
+            using (ShellMainFrame shell = OpenDesktop())
+            {
+                shell.LocalMessageBoard.TargetCache.AddRunningTarget("DocumentManagement.TaskStart", new FailingTarget());
+                string shown = null;
+                Timer closer = new Timer();
+                closer.Interval = 100;
+                closer.Tick += delegate
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                    if (box != null)
+                    {
+                        shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+                        box.DialogResult = DialogResult.OK;
+                    }
+                };
+                closer.Start();
+                shell.TaskBar.ExecuteTask(TaskId);
+                closer.Dispose();
+
+                Assert.Equal("Vault <Main> refused the task.", shown);
+                Assert.Equal(0, shell.ActiveTaskRegistry.Count);
+                Assert.Equal(0, shell.ContentWindows.Count);
+            }
+        }
+
+        [Theory]
+        [InlineData("Available", "Available", true, "msgRemotingUp")]
+        [InlineData("Unavailable", "Available", false, "msgDvDown")]
+        [InlineData("ImpersonationFailed", "Available", false, "msgDVImpersonationFailed")]
+        [InlineData("Available", "Unavailable", false, "msgServiceHostDown")]
+        public void ThePolicyFollowsTheBackEndAndSaysWhy(string documentVault, string serviceHost, bool available, string description)
+        {
+            using (ShellMainFrame shell = OpenDesktop(documentVault, serviceHost))
+            {
+                RemoteAvailabilityPolicy policy = new RemoteAvailabilityPolicy();
+                policy.DoInitialize(shell);
+                Assert.Equal(available, policy.ValueForFolder);
+                Assert.Equal(typeof(Resources.DMTasks).GetProperty(description, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null), policy.GetPolicyDescription(true));
+                Assert.Equal(available, shell.TaskBar.ExecuteTask(TaskId));
+                Assert.Equal(available ? 1 : 0, shell.ActiveTaskRegistry.Count);
+
+                bool applied = false;
+                policy.PolicyApplied += delegate { applied = true; };
+                MessagingHostProcessController.HostBoard.SendMessage(new MessageTypeDescriptor("DocumentManagement.SettingsChanged").Xml, null);
+                Assert.True(applied);
+            }
+        }
+
+        private class Recorder : IMessageTarget
+        {
+            public string Received;
+
+            public void ReceiveMessage(string xmlTypeDescriptor, object argument)
+            {
+                Received = new MessageTypeDescriptorReader(xmlTypeDescriptor).ExtendedXml;
+            }
+        }
+
+        [Fact]
+        public void CloseFollowsTheWizardAndUnregistersTheTaskWithTaskExit()
+        {
+            using (ShellMainFrame shell = OpenDesktop())
+            {
+                Recorder exit = new Recorder();
+                shell.LocalMessageBoard.TargetCache.AddRunningTarget("DocumentManagement.TaskExit", exit);
+                shell.TaskBar.ExecuteTask(TaskId);
+                Wizard(shell).Next();
+                shell.CloseCurrentContentWindow();
+                Assert.Equal(1, shell.ContentWindows.Count);
+                Assert.Null(exit.Received);
+
+                shell.LocalMessageBoard.SendMessage(new MessageTypeDescriptor(tsAppShellMessages.APPSHELL_CLOSING).Xml, null);
+                shell.CloseCurrentContentWindow();
+                Assert.Equal(0, shell.ContentWindows.Count);
+                Assert.Equal(0, shell.ActiveTaskRegistry.Count);
+                Assert.Equal("<Task Id=\"" + TaskId + "\" />", exit.Received);
+            }
+        }
+
+        [Fact]
+        public void FinishingTheWizardClosesItsWindowInTheShell()
+        {
+            using (ShellMainFrame shell = OpenDesktop())
+            {
+                shell.TaskBar.ExecuteTask(TaskId);
+                DmSecurityMigrationWizard wizard = Wizard(shell);
+                wizard.Next();
+                wizard.Next();
+                Assert.True(wizard.IsDisposed);
+                Assert.Equal(0, shell.ContentWindows.Count);
+                Assert.Equal(0, shell.ActiveTaskRegistry.Count);
+            }
+        }
+    }
+}
