@@ -17,23 +17,12 @@ namespace Sage.STO.DMBusiness
         /// The data folder and user of each connection made in this process.
         /// </summary>
         private static readonly Hashtable _connectionCache = new Hashtable();
-        private readonly string _dataFolder;
 
         /// <summary>
         /// Raised by Make with the work of updating the connection cache; a handler runs it (for example behind
         /// a progress display). With no handler Make runs it itself.
         /// </summary>
         public static event EventHandler<WorkerHandlerEventArgs> ConnectionCacheUpdate;
-
-        private DocumentManager(string dataFolder)
-        {
-            _dataFolder = dataFolder;
-        }
-
-        public string DataFolder
-        {
-            get { return _dataFolder; }
-        }
 
         public static DocumentManager Make(string dataFolder, string userId, string password)
         {
@@ -47,7 +36,7 @@ namespace Sage.STO.DMBusiness
             {
                 worker(dataFolder, userId);
             }
-            return new DocumentManager(dataFolder);
+            return new DocumentManager();
         }
 
         private static void UpdateConnectionCache(string dataFolder, string userId)
@@ -80,7 +69,7 @@ namespace Sage.STO.DMSecurityManager
 
     /// <summary>
     /// The security-migration wizard: a welcome page, then a page that migrates the security of the document
-    /// manager's data folder on Finish (there is none to migrate here). Cancel or Finish closes it; between the
+    /// manager's vault on Finish (there is none to migrate here). Cancel or Finish closes it; between the
     /// two pages it refuses to be closed from outside.
     /// </summary>
     public class DmSecurityMigrationWizard : Form
@@ -96,7 +85,7 @@ namespace Sage.STO.DMSecurityManager
             _pages = new string[]
             {
                 "This wizard moves the document security of the document vault to the Sage security settings.",
-                String.Format("The security of the data folder '{0}' will be migrated when you click Finish.", documentManager.DataFolder)
+                "The document security will be migrated when you click Finish."
             };
             Text = "Security Migration Wizard";
             ClientSize = new Size(480, 260);

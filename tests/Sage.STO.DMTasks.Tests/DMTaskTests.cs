@@ -36,6 +36,7 @@ namespace Sage.STO.DMTasks.Tests
             File.WriteAllText(server, File.ReadAllText(server).Replace(">Available</Value>\n    <Value Name=\"ServiceHost\">Available<",
                 ">" + documentVault + "</Value>\n    <Value Name=\"ServiceHost\">" + serviceHost + "<"));
             Environment.SetEnvironmentVariable("LIBRARY_MANIFEST_PARENT_FOLDER", parent);
+            MessagingHostProcessController.Start();
             return new ShellMainFrame(new[] { Path.Combine(config, "Common Desktop", "Version 2.0", "ApplicationSettings.tmbs") });
         }
 
@@ -74,7 +75,8 @@ namespace Sage.STO.DMTasks.Tests
         {
             using (ShellMainFrame shell = OpenDesktop())
             {
-                shell.LocalMessageBoard.TargetCache.AddRunningTarget("DocumentManagement.TaskStart", new FailingTarget());
+                FailingTarget failing = new FailingTarget();
+                shell.LocalMessageBoard.TargetCache.AddRunningTarget("DocumentManagement.TaskStart", failing);
                 string shown = null;
                 Timer closer = new Timer();
                 closer.Interval = 100;
@@ -90,6 +92,7 @@ namespace Sage.STO.DMTasks.Tests
                 closer.Start();
                 shell.TaskBar.ExecuteTask(TaskId);
                 closer.Dispose();
+                shell.LocalMessageBoard.TargetCache.RemoveRunningTarget("DocumentManagement.TaskStart", failing);
 
                 Assert.Equal("Vault <Main> refused the task.", shown);
                 Assert.Equal(0, shell.ActiveTaskRegistry.Count);
@@ -146,6 +149,7 @@ namespace Sage.STO.DMTasks.Tests
                 shell.LocalMessageBoard.SendMessage(new MessageTypeDescriptor(tsAppShellMessages.APPSHELL_CLOSING).Xml, null);
                 shell.CloseCurrentContentWindow();
                 Assert.Equal(0, shell.ContentWindows.Count);
+                shell.LocalMessageBoard.TargetCache.RemoveRunningTarget("DocumentManagement.TaskExit", exit);
                 Assert.Equal(0, shell.ActiveTaskRegistry.Count);
                 Assert.Equal("<Task Id=\"" + TaskId + "\" />", exit.Received);
             }
