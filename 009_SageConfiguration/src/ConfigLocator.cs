@@ -67,5 +67,23 @@ namespace Sage.Configuration
             string relative = (relativePath ?? String.Empty).Replace('\\', Path.DirectorySeparatorChar).Replace('/', Path.DirectorySeparatorChar).TrimStart(Path.DirectorySeparatorChar);
             return relative.Length == 0 ? folder : Path.Combine(folder, relative);
         }
+
+        /// <summary>
+        /// Splits "scheme://name\rest" (either separator) into the folder name and the rest; false
+        /// for text of another scheme.
+        /// </summary>
+        internal static bool SplitUrl(string url, string scheme, out string name, out string relative)
+        {
+            name = relative = null;
+            if (url == null || !url.StartsWith(scheme, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+            string rest = url.Substring(scheme.Length);
+            int separator = rest.IndexOfAny(new char[] { '\\', '/' });
+            name = separator < 0 ? rest : rest.Substring(0, separator);
+            relative = separator < 0 ? String.Empty : rest.Substring(separator + 1);
+            return true;
+        }
     }
 }

@@ -51,14 +51,11 @@ namespace Sage.Configuration
         /// </summary>
         public static string ResolveUrl(string url)
         {
-            if (url == null || !url.StartsWith(SpecialPathScheme, StringComparison.OrdinalIgnoreCase))
+            string name, relative;
+            if (!ConfigLocator.SplitUrl(url, SpecialPathScheme, out name, out relative))
             {
                 return url;
             }
-            string rest = url.Substring(SpecialPathScheme.Length);
-            int separator = rest.IndexOfAny(new char[] { '\\', '/' });
-            string name = separator < 0 ? rest : rest.Substring(0, separator);
-            string relative = separator < 0 ? String.Empty : rest.Substring(separator + 1);
 
             string folder = null;
             if (name.StartsWith(LibraryManagerPrefix, StringComparison.OrdinalIgnoreCase))

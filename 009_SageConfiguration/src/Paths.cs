@@ -26,18 +26,16 @@ namespace Sage.Configuration
         /// </summary>
         public static string ResolveUrl(string url)
         {
-            if (url == null || !url.StartsWith(TsPathScheme, StringComparison.OrdinalIgnoreCase))
+            string name, relative;
+            if (!ConfigLocator.SplitUrl(url, TsPathScheme, out name, out relative))
             {
                 return url;
             }
-            string rest = url.Substring(TsPathScheme.Length);
-            int separator = rest.IndexOfAny(new char[] { '\\', '/' });
-            string name = separator < 0 ? rest : rest.Substring(0, separator);
             if (String.Compare(name, SharedFolderName, StringComparison.OrdinalIgnoreCase) != 0)
             {
                 throw new ArgumentException(String.Format("The path {0} names no known folder.", url), "url");
             }
-            return ConfigLocator.Combine(AppDomain.CurrentDomain.BaseDirectory, separator < 0 ? String.Empty : rest.Substring(separator + 1));
+            return ConfigLocator.Combine(AppDomain.CurrentDomain.BaseDirectory, relative);
         }
     }
 }
