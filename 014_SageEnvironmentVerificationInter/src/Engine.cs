@@ -63,7 +63,12 @@ namespace Sage.Environment.Verification.Internal
             catch (ThreadAbortException)
             {
                 stopCondition = EngineStopCondition.Aborted;
-                Thread.ResetAbort();
+                // The abort of a cancelled prompt ends the run here. The one that the runtime raises
+                // when the process (or its domain) ends goes on and ends the thread.
+                if (!System.Environment.HasShutdownStarted)
+                {
+                    Thread.ResetAbort();
+                }
             }
             catch (Exception exception)
             {

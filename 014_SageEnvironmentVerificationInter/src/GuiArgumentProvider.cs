@@ -95,7 +95,15 @@ namespace Sage.Environment.Verification.Internal
         {
             if (_owner.InvokeRequired)
             {
-                return _owner.Invoke(prompt);
+                try
+                {
+                    return _owner.Invoke(prompt);
+                }
+                catch (System.Reflection.TargetInvocationException exception)
+                {
+                    // Mono's Invoke wraps the prompt's exception.
+                    throw exception.InnerException;
+                }
             }
             return prompt();
         }

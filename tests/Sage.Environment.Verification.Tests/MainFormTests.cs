@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -102,6 +103,55 @@ namespace Sage.Environment.Verification.Tests
             }
         }
 
+        /// <summary>
+        /// Made in the verifier's process before its Main runs: once the window shows, clicks Scan and closes the
+        /// window during the scan, answering Yes to the "Stop Scan" question.
+        /// </summary>
+        public class CloseDuringScanWithYes
+        {
+            public CloseDuringScanWithYes()
+            {
+                Timer timer = new Timer();
+                timer.Interval = 100;
+                timer.Tick += delegate
+                {
+                    MainForm form = Application.OpenForms.OfType<MainForm>().FirstOrDefault(window => window.Visible);
+                    if (form != null)
+                    {
+                        timer.Stop();
+                        Field<Button>(form, "_scanSystemButton").PerformClick();
+                        Answer(form, dialog => Click(dialog, "Yes"));
+                        form.Close();
+                    }
+                };
+                timer.Start();
+            }
+        }
+
+        [Fact]
+        public void ClosingTheWindowDuringAScanWithYesEndsTheProgramAsAnIncompleteScan()
+        {
+            // The program runs in a child process (Mono's C# shell, with the driver above), so that it really ends.
+            string bin = Path.GetDirectoryName(typeof(MainFormTests).Assembly.Location);
+            ProcessStartInfo startInfo = new ProcessStartInfo("csharp", "-r:Sage.Environment.Verification.Tests.dll -e \"new " +
+                typeof(CloseDuringScanWithYes).FullName.Replace('+', '.') + "(); " +
+                "AppDomain.CurrentDomain.ExecuteAssembly(\\\"Sage.Environment.Verification.exe\\\"); System.Environment.ExitCode\"");
+            startInfo.WorkingDirectory = bin;
+            startInfo.EnvironmentVariables["MONO_PATH"] = bin;
+            startInfo.UseShellExecute = false;
+            startInfo.RedirectStandardOutput = true;
+            using (Process process = Process.Start(startInfo))
+            {
+                bool ended = process.WaitForExit(30000);
+                if (!ended)
+                {
+                    process.Kill();
+                }
+                Assert.True(ended, "the program did not end");
+                Assert.Equal(((int)ExitCode.ScanIncomplete).ToString(), process.StandardOutput.ReadToEnd().Trim());
+            }
+        }
+
         [Fact]
         public void GuiArgumentProviderAnswersArgumentsAndPromptsOtherwise()
         {
@@ -120,6 +170,43 @@ namespace Sage.Environment.Verification.Tests
                 using (Answer(owner, dialog => { dialog.Controls.Find("_textBox", true)[0].Text = "typed"; Click(dialog, "OK"); }))
                 {
                     Assert.Equal("typed", provider.GetStringArgument("Other", "c", "m", "l"));
+                }
+            }
+        }
+
+        /// <summary>
+        /// An engine whose work asks for one argument through the worker's threaded provider, as a check does.
+        /// </summary>
+        private sealed class PromptingEngine : Engine
+        {
+            private readonly IArgumentProvider _argumentProvider;
+
+            public PromptingEngine(IArgumentProvider argumentProvider)
+            {
+                _argumentProvider = argumentProvider;
+                StartEngineThread(null);
+            }
+
+            protected override void DoThreadedWork(object state)
+            {
+                new ThreadedArgumentProvider(_argumentProvider).GetStringArgument("Other", "c", "m", "l");
+            }
+
+            protected override void OnEngineStop() { }
+        }
+
+        [Fact]
+        public void CancellingAPromptStopsTheRunAsAborted()
+        {
+            using (Form owner = new Form())
+            {
+                owner.Show();
+                using (Answer(owner, dialog => Click(dialog, "Cancel")))
+                {
+                    PromptingEngine engine = new PromptingEngine(new GuiArgumentProvider(owner));
+                    Pump(() => !engine.IsRunning);
+                    engine.WaitUntilStopped();
+                    Assert.Equal(EngineStopCondition.Aborted, engine.EngineStopCondition);
                 }
             }
         }
