@@ -262,6 +262,12 @@ namespace Sage.UI.AppShell
             {
                 _contentWindows.Remove(window.ID);
                 window.Close();
+                // Deactivated as switching away deactivates it, once its own close cleanup has run.
+                IContentWindowContainerEvents events = window as IContentWindowContainerEvents;
+                if (events != null)
+                {
+                    events.OnDeactivate();
+                }
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the Syncfusion Windows Forms docking manager (not served by NuGet). It docks
-// controls at a side of its host; the docking engine itself (drag, float, auto-hide animation)
-// is not rebuilt, so the settings below are only kept and no drag ever starts to raise DragAllow.
+// controls at a side of its host, each with a splitter that resizes it; the docking engine itself
+// (drag, float, auto-hide animation) is not rebuilt, so the settings below are only kept and no
+// drag ever starts to raise DragAllow.
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -55,10 +56,15 @@ namespace Syncfusion.Windows.Forms.Tools
         }
 
         /// <summary>
-        /// Docks the control at the given side of the host, with the given width or height.
+        /// Docks the control at the given side of the host, with the given width or height, and a
+        /// splitter on its inner edge that drags that width or height.
         /// </summary>
         public void DockControl(Control control, DockStyle side, int size)
         {
+            Splitter splitter = new Splitter();
+            splitter.Dock = side;
+            // Added first, so that the control docks at the edge and the splitter inside it.
+            _hostControl.Controls.Add(splitter);
             control.Dock = side;
             if (side == DockStyle.Left || side == DockStyle.Right)
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -17,6 +18,14 @@ namespace Sage.STO.DMTasks.Tests
     {
         private const string TaskId = "DMSecurityMigration";
         private static readonly int ProcessId = Process.GetCurrentProcess().Id;
+
+        public DMTaskTests()
+        {
+            // The DM windows' count and tool bar buttons belong to the process, which has one shell in the Desktop:
+            // each test's shell starts without them.
+            typeof(FormContentWindow).GetField("_dmContentWindowCount", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
+            ((StringCollection)typeof(FormContentWindow).GetField("_toolBarButtonIdList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+        }
 
         /// <summary>
         /// The Desktop's shipped configuration in a fresh configuration parent folder, with the DM back end's
@@ -152,6 +161,24 @@ namespace Sage.STO.DMTasks.Tests
                 shell.LocalMessageBoard.TargetCache.RemoveRunningTarget("DocumentManagement.TaskExit", exit);
                 Assert.Equal(0, shell.ActiveTaskRegistry.Count);
                 Assert.Equal("<Task Id=\"" + TaskId + "\" />", exit.Received);
+            }
+        }
+
+        [Fact]
+        public void ClosingTheLastWizardTakesWhatsThisOffTheToolBarAndOpeningItAgainShowsItOnce()
+        {
+            using (ShellMainFrame shell = OpenDesktop())
+            {
+                ToolStrip toolBar = (ToolStrip)shell.ToolBar;
+                shell.TaskBar.ExecuteTask(TaskId);
+                Assert.Equal(Resources.DMTasks.btnWhatsThis, Assert.Single(toolBar.Items.OfType<ToolStripButton>()).ToolTipText);
+
+                // The content title bar's close button.
+                shell.CloseCurrentContentWindow();
+                Assert.Empty(toolBar.Items);
+
+                shell.TaskBar.ExecuteTask(TaskId);
+                Assert.Single(toolBar.Items.OfType<ToolStripButton>());
             }
         }
 

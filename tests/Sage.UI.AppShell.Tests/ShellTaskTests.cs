@@ -1,5 +1,7 @@
+using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -81,14 +83,35 @@ namespace Sage.UI.AppShell.Tests
             }
         }
 
+        private static Control TaskBar(ShellMainFrame shell)
+        {
+            return (Control)shell.Controls.OfType<ITaskBar>().Single();
+        }
+
+        /// <summary>
+        /// Drags the splitter at the task bar's inner edge by the distance, with the mouse as the user does.
+        /// </summary>
+        private static void DragTaskBarEdge(ShellMainFrame shell, int distance)
+        {
+            Splitter splitter = shell.Controls.OfType<Splitter>().Single();
+            foreach (var step in new[] { Tuple.Create("OnMouseDown", 1), Tuple.Create("OnMouseMove", 1 + distance), Tuple.Create("OnMouseUp", 1 + distance) })
+            {
+                typeof(Splitter).GetMethod(step.Item1, BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(splitter, new object[] { new MouseEventArgs(MouseButtons.Left, 1, step.Item2, 10, 0) });
+            }
+        }
+
         [Fact]
-        public void WindowStateSavedOnCloseIsRestored()
+        public void WindowStateAndTheDraggedTaskBarWidthSavedOnCloseAreRestored()
         {
             string file;
             using (ShellMainFrame shell = Shell.Open())
             {
+                shell.Show();
                 shell.Bounds = new Rectangle(40, 50, 700, 500);
                 shell.ToolBarVisible = false;
+                DragTaskBarEdge(shell, 90);
+                Assert.Equal(290, TaskBar(shell).Width);
                 file = shell.Manager.ApplicationFile;
                 shell.Close();
             }
@@ -97,6 +120,7 @@ namespace Sage.UI.AppShell.Tests
                 Assert.Equal(new Size(700, 500), shell.Size);
                 Assert.Equal(new Point(40, 50), shell.Location);
                 Assert.False(shell.ToolBarVisible);
+                Assert.Equal(290, TaskBar(shell).Width);
             }
         }
 
