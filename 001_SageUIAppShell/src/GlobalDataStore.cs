@@ -13,8 +13,6 @@ namespace Sage.UI.AppShell
         /// Null for a key that holds nothing.
         /// </summary>
         object GetData(string key);
-
-        void SetData(string key, object data);
     }
 
     internal class GlobalDataStore : IGlobalDataStore
@@ -29,11 +27,6 @@ namespace Sage.UI.AppShell
         public object GetData(string key)
         {
             return _data[key];
-        }
-
-        public void SetData(string key, object data)
-        {
-            _data[key] = data;
         }
     }
 }

@@ -142,13 +142,7 @@ namespace Sage.UI.AppShell
             set { _contentArea.BackColor = value; }
         }
 
-        public IContentWindow CurrentContentWindow { get { return _currentWindow; } }
         internal ApplicationManager Manager { get { return _applicationManager; } }
-
-        /// <summary>
-        /// Null while no catalog is loaded.
-        /// </summary>
-        public ITaskBar TaskBar { get { return _applicationManager.Tasks; } }
 
         internal int TaskBarWidth
         {

@@ -185,11 +185,6 @@ namespace Sage.UI.AppShell
             }
         }
 
-        internal TreeView Tree
-        {
-            get { return _tree; }
-        }
-
         public string DefaultTasks
         {
             get { return _defaultTasksXml; }

@@ -88,7 +88,6 @@ namespace Sage.UI.AppShell
 
         public string ID { get { return _ID; } }
         public string Name { get { return _name; } }
-        public string ShortName { get { return _shortName; } }
         public TaskType TaskType { get { return _taskType; } }
         public int IconIndex { get { return _iconIndex; } }
 

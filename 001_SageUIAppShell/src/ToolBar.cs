@@ -8,11 +8,6 @@ namespace Sage.UI.AppShell
     public interface IToolBarItem
     {
         string ID { get; }
-
-        /// <summary>
-        /// The id of the content window or part that added the item.
-        /// </summary>
-        string OwnerId { get; }
     }
 
     /// <summary>
@@ -20,7 +15,6 @@ namespace Sage.UI.AppShell
     /// </summary>
     public interface IToolBarButton : IToolBarItem
     {
-        string MessageId { get; }
     }
 
     public interface IToolBar
@@ -45,11 +39,9 @@ namespace Sage.UI.AppShell
 
         private class ToolBarItem : IToolBarButton
         {
-            public string ItemId, Owner, Message;
+            public string ItemId;
             public ToolStripItem Item;
             public string ID { get { return ItemId; } }
-            public string OwnerId { get { return Owner; } }
-            public string MessageId { get { return Message; } }
         }
 
         public ShellToolBar(IAppShell appShell, ImageList images)
@@ -63,7 +55,6 @@ namespace Sage.UI.AppShell
         {
             ToolBarItem item = new ToolBarItem();
             item.ItemId = Guid.NewGuid().ToString();
-            item.Owner = ownerId;
             item.Item = new ToolStripSeparator();
             return item;
         }
@@ -72,8 +63,6 @@ namespace Sage.UI.AppShell
         {
             ToolBarItem item = new ToolBarItem();
             item.ItemId = id;
-            item.Owner = ownerId;
-            item.Message = messageId;
             ToolStripButton button = new ToolStripButton();
             button.ImageIndex = iconIndex;
             button.ToolTipText = text;

@@ -68,11 +68,6 @@ namespace Sage.Configuration
             return set;
         }
 
-        internal static KeyValueSet OpenForWriting(DataScope scope, string location, string name)
-        {
-            return KeyValueSet.Load(FileOf(scope, location, name), name);
-        }
-
         private static string FileOf(DataScope scope, string location, string name)
         {
             return ConfigLocator.Combine(LibraryManager.SharedConfigLocation, location + "\\" + name + ".xml");

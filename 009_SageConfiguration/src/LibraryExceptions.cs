@@ -16,10 +16,7 @@ namespace Sage.Configuration
         public LibraryManifestSchemaException(string libraryManifestFile, string message, Exception innerException)
             : base(message, innerException)
         {
-            LibraryManifestFile = libraryManifestFile;
         }
-
-        public string LibraryManifestFile { get; private set; }
     }
 
     /// <summary>
@@ -31,12 +28,7 @@ namespace Sage.Configuration
         public DuplicateProgIdException(string progId, string libraryManifestFile, string message)
             : base(message)
         {
-            ProgId = progId;
-            LibraryManifestFile = libraryManifestFile;
         }
-
-        public string ProgId { get; private set; }
-        public string LibraryManifestFile { get; private set; }
     }
 
     /// <summary>
@@ -48,11 +40,6 @@ namespace Sage.Configuration
         public LibraryDependancyException(string libraryFullName, string expectedLocation, string message)
             : base(message)
         {
-            LibraryFullName = libraryFullName;
-            ExpectedLocation = expectedLocation;
         }
-
-        public string LibraryFullName { get; private set; }
-        public string ExpectedLocation { get; private set; }
     }
 }

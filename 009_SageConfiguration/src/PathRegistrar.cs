@@ -30,14 +30,14 @@ namespace Sage.Configuration
 
         public static void RegisterPath(string name, string path)
         {
-            KeyValueSet set = DataRegistry.OpenForWriting(DataScope.Computer, Location, SetName);
+            KeyValueSet set = (KeyValueSet)DataRegistry.OpenKeyedValueSet(DataScope.Computer, Location, SetName);
             set.SetValue(Key, name, path);
             set.Save();
         }
 
         public static void UnregisterPath(string name)
         {
-            KeyValueSet set = DataRegistry.OpenForWriting(DataScope.Computer, Location, SetName);
+            KeyValueSet set = (KeyValueSet)DataRegistry.OpenKeyedValueSet(DataScope.Computer, Location, SetName);
             if (set.DeleteValue(Key, name))
             {
                 set.Save();

@@ -6,11 +6,8 @@ namespace Sage.STO.DMTasks {
    /// The document-management settings of a shell, as its DM policies hold them.
    /// </summary>
    public class DMSettings {
-      private readonly IAppShell _appshell;
-
       public DMSettings(IAppShell appshell) {
          ArgumentValidator.ValidateNonNullReference(appshell, "appshell", "DMSettings");
-         _appshell = appshell;
       }
    }
 }

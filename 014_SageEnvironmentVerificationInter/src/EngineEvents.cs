@@ -42,7 +42,6 @@ namespace Sage.Environment.Verification.Internal
             _state = state;
             _systemCheckResult = systemCheckResult;
             _fixesAttempted = fixesAttempted;
-            _fixesSucceeded = fixesSucceeded;
             _restartRequired = restartRequired;
         }
 
@@ -67,11 +66,6 @@ namespace Sage.Environment.Verification.Internal
             get { return _fixesAttempted; }
         }
 
-        public uint FixesSucceeded
-        {
-            get { return _fixesSucceeded; }
-        }
-
         public bool RestartRequired
         {
             get { return _restartRequired; }
@@ -81,7 +75,6 @@ namespace Sage.Environment.Verification.Internal
         private readonly SystemCheckState _state;
         private readonly ISystemCheckResult _systemCheckResult;
         private readonly uint _fixesAttempted;
-        private readonly uint _fixesSucceeded;
         private readonly bool _restartRequired;
     }
 

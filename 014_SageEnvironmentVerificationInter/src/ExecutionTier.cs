@@ -6,7 +6,6 @@ namespace Sage.Environment.Verification
     public enum ExecutionTier
     {
         Tier1 = 1,
-        Tier2 = 2,
-        Tier3 = 3
+        Tier2 = 2
     }
 }

@@ -2,7 +2,6 @@
 // document manager of a data folder and user, the security cache and the security-migration wizard. The DM
 // servers are not here, so there is no vault to connect to and no document security to migrate.
 using System;
-using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using Sage.STO.DMCommon;
@@ -12,11 +11,6 @@ namespace Sage.STO.DMBusiness
     public class DocumentManager : IDisposable
     {
         private delegate void ConnectionCacheWorker(string dataFolder, string userId);
-
-        /// <summary>
-        /// The data folder and user of each connection made in this process.
-        /// </summary>
-        private static readonly Hashtable _connectionCache = new Hashtable();
 
         /// <summary>
         /// Raised by Make with the work of updating the connection cache; a handler runs it (for example behind
@@ -39,12 +33,11 @@ namespace Sage.STO.DMBusiness
             return new DocumentManager();
         }
 
+        /// <summary>
+        /// No DM server is here to connect to, so there is no connection to cache.
+        /// </summary>
         private static void UpdateConnectionCache(string dataFolder, string userId)
         {
-            lock (_connectionCache)
-            {
-                _connectionCache[dataFolder ?? String.Empty] = userId;
-            }
         }
 
         public void Dispose()

@@ -10,17 +10,6 @@ namespace Syncfusion.Windows.Forms.Tools
 {
     public class DragAllowEventArgs : CancelEventArgs
     {
-        private readonly Control _control;
-
-        public DragAllowEventArgs(Control control)
-        {
-            _control = control;
-        }
-
-        public Control Control
-        {
-            get { return _control; }
-        }
     }
 
     public delegate void DragAllowEventHandler(object sender, DragAllowEventArgs arguments);
@@ -36,11 +25,6 @@ namespace Syncfusion.Windows.Forms.Tools
         public DockingManager(ContainerControl hostControl)
         {
             _hostControl = hostControl;
-        }
-
-        public ContainerControl HostControl
-        {
-            get { return _hostControl; }
         }
 
         public bool AutoHideEnabled

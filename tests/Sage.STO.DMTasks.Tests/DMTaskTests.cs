@@ -49,9 +49,17 @@ namespace Sage.STO.DMTasks.Tests
             return new ShellMainFrame(new[] { Path.Combine(config, "Common Desktop", "Version 2.0", "ApplicationSettings.tmbs") });
         }
 
+        /// <summary>
+        /// Runs the task from the shell's task bar.
+        /// </summary>
+        private static bool RunTask(ShellMainFrame shell)
+        {
+            return shell.Controls.OfType<ITaskBar>().Single().ExecuteTask(TaskId);
+        }
+
         private static DmSecurityMigrationWizard Wizard(ShellMainFrame shell)
         {
-            return (DmSecurityMigrationWizard)Control.FromHandle((IntPtr)shell.CurrentContentWindow.GetWindow());
+            return (DmSecurityMigrationWizard)Control.FromHandle((IntPtr)shell.ContentWindows.ItemAt(0).GetWindow());
         }
 
         [Fact]
@@ -59,13 +67,13 @@ namespace Sage.STO.DMTasks.Tests
         {
             using (ShellMainFrame shell = OpenDesktop())
             {
-                Assert.True(shell.TaskBar.ExecuteTask(TaskId));
+                Assert.True(RunTask(shell));
                 Assert.Equal(TaskId, shell.ActiveTaskRegistry.Find(TaskId, ProcessId).Task.ID);
-                Assert.Equal(TaskId, shell.ContentWindows.TaskForWindow(shell.CurrentContentWindow.ID).ID);
+                Assert.Equal(TaskId, shell.ContentWindows.TaskForWindowAt(0).ID);
                 Assert.Same(shell, Wizard(shell).TopLevelControl);
-                ((IMessageTarget)shell.CurrentContentWindow).ReceiveMessage(new MessageTypeDescriptor("DM_WHATS_THIS_HELP").Xml, null);
+                ((IMessageTarget)shell.ContentWindows.ItemAt(0)).ReceiveMessage(new MessageTypeDescriptor("DM_WHATS_THIS_HELP").Xml, null);
 
-                Assert.True(shell.TaskBar.ExecuteTask(TaskId));
+                Assert.True(RunTask(shell));
                 Assert.Equal(1, shell.ActiveTaskRegistry.Count);
                 Assert.Equal(1, shell.ContentWindows.Count);
             }
@@ -99,7 +107,7 @@ namespace Sage.STO.DMTasks.Tests
                     }
                 };
                 closer.Start();
-                shell.TaskBar.ExecuteTask(TaskId);
+                RunTask(shell);
                 closer.Dispose();
                 shell.LocalMessageBoard.TargetCache.RemoveRunningTarget("DocumentManagement.TaskStart", failing);
 
@@ -122,7 +130,7 @@ namespace Sage.STO.DMTasks.Tests
                 policy.DoInitialize(shell);
                 Assert.Equal(available, policy.ValueForFolder);
                 Assert.Equal(typeof(Resources.DMTasks).GetProperty(description, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null), policy.GetPolicyDescription(true));
-                Assert.Equal(available, shell.TaskBar.ExecuteTask(TaskId));
+                Assert.Equal(available, RunTask(shell));
                 Assert.Equal(available ? 1 : 0, shell.ActiveTaskRegistry.Count);
 
                 bool applied = false;
@@ -149,7 +157,7 @@ namespace Sage.STO.DMTasks.Tests
             {
                 Recorder exit = new Recorder();
                 shell.LocalMessageBoard.TargetCache.AddRunningTarget("DocumentManagement.TaskExit", exit);
-                shell.TaskBar.ExecuteTask(TaskId);
+                RunTask(shell);
                 Wizard(shell).Next();
                 shell.CloseCurrentContentWindow();
                 Assert.Equal(1, shell.ContentWindows.Count);
@@ -170,14 +178,14 @@ namespace Sage.STO.DMTasks.Tests
             using (ShellMainFrame shell = OpenDesktop())
             {
                 ToolStrip toolBar = (ToolStrip)shell.ToolBar;
-                shell.TaskBar.ExecuteTask(TaskId);
+                RunTask(shell);
                 Assert.Equal(Resources.DMTasks.btnWhatsThis, Assert.Single(toolBar.Items.OfType<ToolStripButton>()).ToolTipText);
 
                 // The content title bar's close button.
                 shell.CloseCurrentContentWindow();
                 Assert.Empty(toolBar.Items);
 
-                shell.TaskBar.ExecuteTask(TaskId);
+                RunTask(shell);
                 Assert.Single(toolBar.Items.OfType<ToolStripButton>());
             }
         }
@@ -187,7 +195,7 @@ namespace Sage.STO.DMTasks.Tests
         {
             using (ShellMainFrame shell = OpenDesktop())
             {
-                shell.TaskBar.ExecuteTask(TaskId);
+                RunTask(shell);
                 DmSecurityMigrationWizard wizard = Wizard(shell);
                 wizard.Next();
                 wizard.Next();

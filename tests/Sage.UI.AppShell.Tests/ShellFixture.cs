@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Sage.Messaging;
 using Xunit;
@@ -45,6 +46,29 @@ namespace Sage.UI.AppShell.Tests
             File.WriteAllText(Path.Combine(folder, "Catalog.xml"), catalog);
             File.WriteAllText(Path.Combine(folder, "App.tmbs"), application);
             return Path.Combine(folder, "App.tmbs");
+        }
+
+        /// <summary>
+        /// The task bar docked in the shell.
+        /// </summary>
+        public static ITaskBar TaskBar(ShellMainFrame shell)
+        {
+            return shell.Controls.OfType<ITaskBar>().Single();
+        }
+
+        /// <summary>
+        /// The content window that the content title bar names; null when it names none.
+        /// </summary>
+        public static IContentWindow Current(ShellMainFrame shell)
+        {
+            for (int i = 0; i < shell.ContentWindows.Count; i++)
+            {
+                if (shell.ContentWindows.ItemAt(i).GetName() == shell.WindowName.Text)
+                {
+                    return shell.ContentWindows.ItemAt(i);
+                }
+            }
+            return null;
         }
 
         public static ShellMainFrame Open(params string[] extraArguments)

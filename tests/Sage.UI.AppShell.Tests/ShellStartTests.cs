@@ -65,8 +65,8 @@ namespace Sage.UI.AppShell.Tests
             shell.LocalMessageBoard.TargetCache.AddRunningTarget(tsAppShellMessages.APPSHELL_CLOSING, recorder);
             shell.LocalMessageBoard.TargetCache.AddRunningTarget(tsAppShellMessages.APPSHELL_CLOSING_ABORTED, recorder);
             shell.LocalMessageBoard.TargetCache.AddRunningTarget(tsAppShellMessages.APPSHELL_CLOSE, recorder);
-            shell.TaskBar.ExecuteTask("A");
-            TestWindow window = (TestWindow)shell.CurrentContentWindow;
+            Shell.TaskBar(shell).ExecuteTask("A");
+            TestWindow window = (TestWindow)Shell.Current(shell);
             try
             {
                 TestWindow.RefuseClose = true;
@@ -114,11 +114,11 @@ namespace Sage.UI.AppShell.Tests
         {
             using (ShellMainFrame shell = Shell.Open())
             {
-                shell.TaskBar.ExecuteTask("B");
-                shell.TaskBar.ExecuteTask("A");
+                Shell.TaskBar(shell).ExecuteTask("B");
+                Shell.TaskBar(shell).ExecuteTask("A");
                 IContentWindow first = shell.ContentWindows.ItemAt(0);
                 shell.ContentWindows.RemoveAt(0);
-                shell.TaskBar.ExecuteTask("A");
+                Shell.TaskBar(shell).ExecuteTask("A");
                 Assert.NotSame(first, shell.ContentWindows.ItemAt(0));
                 Assert.Equal("A", shell.ContentWindows.TaskForWindowAt(0).ID);
                 Assert.Equal("B", shell.ContentWindows.TaskForWindowAt(1).ID);

@@ -14,8 +14,8 @@ namespace Sage.UI.AppShell.Tests
         {
             using (ShellMainFrame shell = Shell.Open())
             {
-                TreeView tree = ((TaskBar)shell.TaskBar).Tree;
-                Assert.Equal(new[] { "A" }, shell.TaskBar.Tasks.Select(t => t.ID));
+                TreeView tree = ((Control)Shell.TaskBar(shell)).Controls.OfType<TreeView>().Single();
+                Assert.Equal(new[] { "A" }, Shell.TaskBar(shell).Tasks.Select(t => t.ID));
                 Assert.Equal("Task A", tree.Nodes[0].Text);
                 TreeNode catalog = tree.Nodes[1];
                 Assert.Equal("Test Catalog", catalog.Text);
@@ -30,17 +30,17 @@ namespace Sage.UI.AppShell.Tests
         {
             using (ShellMainFrame shell = Shell.Open())
             {
-                Assert.True(shell.TaskBar.ExecuteTask("A"));
-                TestWindow window = (TestWindow)shell.CurrentContentWindow;
+                Assert.True(Shell.TaskBar(shell).ExecuteTask("A"));
+                TestWindow window = (TestWindow)Shell.Current(shell);
                 Assert.Same(shell.ContentWindows.ItemAt(0), window);
                 Assert.Equal(window.GetName(), shell.WindowName.Text);
                 Assert.True(window.Panel.Visible);
                 Assert.Same(shell, window.Panel.TopLevelControl);
 
-                Assert.True(shell.TaskBar.ExecuteTask("B"));
-                Assert.True(shell.TaskBar.ExecuteTask("A"));
+                Assert.True(Shell.TaskBar(shell).ExecuteTask("B"));
+                Assert.True(Shell.TaskBar(shell).ExecuteTask("A"));
                 Assert.Equal(2, shell.ContentWindows.Count);
-                Assert.Same(window, shell.CurrentContentWindow);
+                Assert.Same(window, Shell.Current(shell));
                 Assert.Equal(2, window.Shows);
                 Assert.False(((TestWindow)shell.ContentWindows.ItemAt(1)).Panel.Visible);
             }
@@ -51,15 +51,15 @@ namespace Sage.UI.AppShell.Tests
         {
             using (ShellMainFrame shell = Shell.Open())
             {
-                shell.TaskBar.ExecuteTask("B");
-                shell.TaskBar.ExecuteTask("A");
-                TestWindow a = (TestWindow)shell.CurrentContentWindow;
+                Shell.TaskBar(shell).ExecuteTask("B");
+                Shell.TaskBar(shell).ExecuteTask("A");
+                TestWindow a = (TestWindow)Shell.Current(shell);
                 shell.CloseCurrentContentWindow();
                 Assert.Equal(1, a.Closes);
                 Assert.Null(a.Panel.Parent);
-                Assert.Equal("B", shell.ContentWindows.TaskForWindow(shell.CurrentContentWindow.ID).ID);
+                Assert.Equal("B", shell.ContentWindows.TaskForWindow(Shell.Current(shell).ID).ID);
                 shell.CloseCurrentContentWindow();
-                Assert.Null(shell.CurrentContentWindow);
+                Assert.Null(Shell.Current(shell));
                 Assert.Equal(string.Empty, shell.WindowName.Text);
             }
         }
@@ -69,7 +69,7 @@ namespace Sage.UI.AppShell.Tests
         {
             using (ShellMainFrame shell = Shell.Open("-st=B"))
             {
-                Assert.Equal("B", shell.ContentWindows.TaskForWindow(shell.CurrentContentWindow.ID).ID);
+                Assert.Equal("B", shell.ContentWindows.TaskForWindow(Shell.Current(shell).ID).ID);
             }
         }
 
@@ -78,14 +78,9 @@ namespace Sage.UI.AppShell.Tests
         {
             using (ShellMainFrame shell = Shell.Open())
             {
-                Assert.False(shell.TaskBar.ExecuteTask("C"));
+                Assert.False(Shell.TaskBar(shell).ExecuteTask("C"));
                 Assert.Equal(0, shell.ContentWindows.Count);
             }
-        }
-
-        private static Control TaskBar(ShellMainFrame shell)
-        {
-            return (Control)shell.Controls.OfType<ITaskBar>().Single();
         }
 
         /// <summary>
@@ -111,7 +106,7 @@ namespace Sage.UI.AppShell.Tests
                 shell.Bounds = new Rectangle(40, 50, 700, 500);
                 shell.ToolBarVisible = false;
                 DragTaskBarEdge(shell, 90);
-                Assert.Equal(290, TaskBar(shell).Width);
+                Assert.Equal(290, ((Control)Shell.TaskBar(shell)).Width);
                 file = shell.Manager.ApplicationFile;
                 shell.Close();
             }
@@ -120,7 +115,7 @@ namespace Sage.UI.AppShell.Tests
                 Assert.Equal(new Size(700, 500), shell.Size);
                 Assert.Equal(new Point(40, 50), shell.Location);
                 Assert.False(shell.ToolBarVisible);
-                Assert.Equal(290, TaskBar(shell).Width);
+                Assert.Equal(290, ((Control)Shell.TaskBar(shell)).Width);
             }
         }
 

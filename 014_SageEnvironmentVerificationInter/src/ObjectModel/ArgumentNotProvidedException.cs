@@ -9,10 +9,6 @@ namespace Sage.Environment.Verification.ObjectModel
     [Serializable]
     public sealed class ArgumentNotProvidedException : Exception
     {
-        public ArgumentNotProvidedException()
-        {
-        }
-
         public ArgumentNotProvidedException(string message) : base(message)
         {
         }

@@ -8,11 +8,6 @@ namespace Sage.Environment.Verification.ObjectModel
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     public sealed class SystemCheckAssemblyAttribute : Attribute
     {
-        public SystemCheckAssemblyAttribute(Type systemCheckFactoryType)
-            : this(systemCheckFactoryType, ExecutionTier.Tier1)
-        {
-        }
-
         public SystemCheckAssemblyAttribute(Type systemCheckFactoryType, ExecutionTier executionTier)
         {
             _systemCheckFactoryType = systemCheckFactoryType;

@@ -40,32 +40,4 @@ namespace Sage.Environment.Verification.ObjectModel
         private readonly AutoFixBehavior _autoFixBehavior;
         private readonly ElevationRequirement _elevationRequirement;
     }
-
-    [Serializable]
-    public sealed class ProblemFixerResult : IProblemFixerResult
-    {
-        public ProblemFixerResult(ProblemFixerStatus status)
-            : this(status, null)
-        {
-        }
-
-        public ProblemFixerResult(ProblemFixerStatus status, string userMessageOverride)
-        {
-            _status = status;
-            _userMessageOverride = userMessageOverride;
-        }
-
-        public ProblemFixerStatus Status
-        {
-            get { return _status; }
-        }
-
-        public string UserMessageOverride
-        {
-            get { return _userMessageOverride; }
-        }
-
-        private readonly ProblemFixerStatus _status;
-        private readonly string _userMessageOverride;
-    }
 }

@@ -39,11 +39,6 @@ namespace Sage.Environment.Verification.ObjectModel
             return new SystemCheckResult(systemCheck, SystemCheckResultCode.PassedCheck, resultSummaryDescription, null, null);
         }
 
-        public static SystemCheckResult CreateSoftErrorResult(ISystemCheck systemCheck, string resultSummaryDescription)
-        {
-            return new SystemCheckResult(systemCheck, SystemCheckResultCode.SoftErrorEncountered, resultSummaryDescription, null, null);
-        }
-
         public static SystemCheckResult CreateFailResult(ISystemCheck systemCheck, string resultSummaryDescription,
             SystemCheckFailureInfo failureInfo)
         {

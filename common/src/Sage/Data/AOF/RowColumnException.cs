@@ -4,7 +4,8 @@ using System.Data;
 namespace Sage.Data.AOF
 {
     /// <summary>
-    /// A message about one column of one row, an error unless given another message type.
+    /// A message about one column of one row, an error unless given another message type; only the
+    /// message is kept.
     /// </summary>
     public class RowColumnException : Exception
     {
@@ -14,10 +15,6 @@ namespace Sage.Data.AOF
             Information
         }
 
-        private readonly DataRow _row;
-        private readonly string _columnName;
-        private readonly MessageType _type;
-
         public RowColumnException(DataRow row, string columnName, string message, DataRowAction action)
             : this(row, columnName, message, action, MessageType.Error)
         {
@@ -26,24 +23,6 @@ namespace Sage.Data.AOF
         public RowColumnException(DataRow row, string columnName, string message, DataRowAction action, MessageType type)
             : base(message)
         {
-            _row = row;
-            _columnName = columnName;
-            _type = type;
-        }
-
-        public DataRow Row
-        {
-            get { return _row; }
-        }
-
-        public string ColumnName
-        {
-            get { return _columnName; }
-        }
-
-        public MessageType Type
-        {
-            get { return _type; }
         }
     }
 }

@@ -68,11 +68,6 @@ namespace Sage.UI.Themes
             theme.SetColor(ContentBarTheme.BackGradient2Element, SystemColors.GradientActiveCaption);
             theme.SetColor(ContentBarTheme.TextColorElement, SystemColors.ActiveCaptionText);
             theme.SetColor(ContentAreaTheme.BackColorElement, SystemColors.AppWorkspace);
-            AddTheme(theme);
-        }
-
-        public void AddTheme(ITheme theme)
-        {
             _themes[theme.Name] = theme;
         }
 
