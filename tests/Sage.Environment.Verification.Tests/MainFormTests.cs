@@ -65,8 +65,9 @@ namespace Sage.Environment.Verification.Tests
         [Fact]
         public void ScanThroughTheWindowFillsTheListAndStatusAndSavesTheResults()
         {
-            // The configuration library is found beside the tests once it is loaded.
-            Assert.NotNull(typeof(SystemCheckAssemblyCandidateProvider).Assembly);
+            // The verifier loads the configuration library by its name, which finds it once it is loaded.
+            GC.KeepAlive(typeof(SystemCheckAssemblyCandidateProvider).Assembly);
+            string file = null;
             try
             {
                 using (MainForm form = new MainForm())
@@ -87,18 +88,21 @@ namespace Sage.Environment.Verification.Tests
                     Assert.StartsWith("Scan failed", Field<Label>(form, "_summaryResultsTextLabel").Text);
 
                     SystemCheckEngine engine = Field<SystemCheckEngine>(form, "_systemCheckEngine");
-                    string file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal),
+                    file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal),
                         Program.DefaultResultsFileName(engine.EndTime));
                     using (Answer(form, dialog => Click(dialog, "Save")))
                     {
                         Field<Button>(form, "_saveResultsButton").PerformClick();
                     }
                     Assert.Contains("<span class=\"failed\">Failed</span>", File.ReadAllText(file));
-                    File.Delete(file);
                 }
             }
             finally
             {
+                if (file != null)
+                {
+                    File.Delete(file);
+                }
                 System.Environment.ExitCode = 0;
             }
         }
@@ -214,7 +218,7 @@ namespace Sage.Environment.Verification.Tests
         [Fact]
         public void FixEngineStopIsReportedToTheWindowWithItsOwnError()
         {
-            Assert.NotNull(typeof(SystemCheckAssemblyCandidateProvider).Assembly);
+            GC.KeepAlive(typeof(SystemCheckAssemblyCandidateProvider).Assembly);
             using (MainForm form = new MainForm())
             {
                 form.Show();

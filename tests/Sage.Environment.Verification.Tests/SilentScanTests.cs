@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Microsoft.Win32;
 using Sage.Environment.Verification.Internal;
 using Sage.Environment.Verification.ObjectModel;
 using Xunit;
@@ -13,12 +12,21 @@ using Xunit;
 namespace Sage.Environment.Verification.Tests
 {
     [Collection("Verifier")]
-    public class SilentScanTests
+    public class SilentScanTests : IDisposable
     {
-        private static readonly Lazy<string> _scanFolder = new Lazy<string>(CreateScanFolder);
+        private readonly Lazy<string> _scanFolder = new Lazy<string>(CreateScanFolder);
+
+        public void Dispose()
+        {
+            if (_scanFolder.IsValueCreated)
+            {
+                Directory.Delete(_scanFolder.Value, true);
+            }
+        }
 
         /// <summary>
-        /// The verifier with its libraries and this (check) assembly, which the configuration lists.
+        /// The verifier with its libraries and this (check) assembly, which the configuration lists; it is also the
+        /// scans' home folder, so that their current user's registry (Mono keeps it under HOME) is in it.
         /// </summary>
         private static string CreateScanFolder()
         {
@@ -41,12 +49,13 @@ namespace Sage.Environment.Verification.Tests
         /// <summary>
         /// Runs a silent scan; returns the exit code and the result rows (title, status class) of the results file.
         /// </summary>
-        private static Tuple<int, List<Tuple<string, string>>, string> Scan(string arguments)
+        private Tuple<int, List<Tuple<string, string>>, string> Scan(string arguments)
         {
             string results = Path.Combine(_scanFolder.Value, Guid.NewGuid().ToString("N") + ".html");
             ProcessStartInfo startInfo = new ProcessStartInfo("mono",
                 "Sage.Environment.Verification.exe /silent /results:\"" + results + "\" " + arguments);
             startInfo.WorkingDirectory = _scanFolder.Value;
+            startInfo.EnvironmentVariables["HOME"] = _scanFolder.Value;
             startInfo.UseShellExecute = false;
             using (Process process = Process.Start(startInfo))
             {
@@ -127,17 +136,30 @@ namespace Sage.Environment.Verification.Tests
         public void InitializeContextClearsThenStoresTheVersionSetting()
         {
             Assert.Equal(0, Scan("/context:Initialize /version:7.1 /include:NoSuchCheck").Item1);
-            Assert.Equal(new object[] { "7.1", "7.1" }, Settings());
+            Assert.Equal(new[] { "7.1", "7.1" }, Settings());
             // A scan with failures clears the Initialize setting and stores nothing.
             Assert.Equal(1, Scan("/context:Initialize /version:7.2 /include:AnyContext").Item1);
-            Assert.Equal(new object[] { "", "7.1" }, Settings());
+            Assert.Equal(new[] { "", "7.1" }, Settings());
         }
 
-        private static object[] Settings()
+        /// <summary>
+        /// The Initialize and Activate values in the scans' current user registry, as Mono's C# shell reads them there.
+        /// </summary>
+        private string[] Settings()
         {
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(SVRegistry.RegistryKey))
+            ProcessStartInfo startInfo = new ProcessStartInfo("csharp");
+            startInfo.EnvironmentVariables["HOME"] = _scanFolder.Value;
+            startInfo.UseShellExecute = false;
+            startInfo.RedirectStandardInput = true;
+            startInfo.RedirectStandardOutput = true;
+            using (Process process = Process.Start(startInfo))
             {
-                return new object[] { key.GetValue("Initialize"), key.GetValue("Activate") };
+                process.StandardInput.WriteLine("var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@\"" + SVRegistry.RegistryKey + "\");");
+                process.StandardInput.WriteLine("Console.WriteLine(key.GetValue(\"Initialize\") + \"|\" + key.GetValue(\"Activate\"));");
+                process.StandardInput.Close();
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output.Trim().Split('|');
             }
         }
 
@@ -152,7 +174,7 @@ namespace Sage.Environment.Verification.Tests
                 SystemCheckResult.CreatePassResult(passing, "all good")));
             failed.UpdateState(new SystemCheckStateUpdateEventArgs(1, SystemCheckState.CheckFinished,
                 SystemCheckResult.CreateFailResult(failing, "bad", Array.AsReadOnly(new[] { "detail line" }), new SystemCheckFailureInfo("do this"))));
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "r.html");
+            string file = Path.Combine(_scanFolder.Value, "r", "r.html");
 
             Program.ClearErrorLog();
             new HtmlRenderer(System.Drawing.SystemFonts.DialogFont).SaveResultsToFile(file, DateTime.Now,

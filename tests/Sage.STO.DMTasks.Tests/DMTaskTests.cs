@@ -14,10 +14,11 @@ using Xunit;
 
 namespace Sage.STO.DMTasks.Tests
 {
-    public class DMTaskTests
+    public class DMTaskTests : IDisposable
     {
         private const string TaskId = "DMSecurityMigration";
         private static readonly int ProcessId = Process.GetCurrentProcess().Id;
+        private string _parent;
 
         public DMTaskTests()
         {
@@ -27,14 +28,22 @@ namespace Sage.STO.DMTasks.Tests
             ((StringCollection)typeof(FormContentWindow).GetField("_toolBarButtonIdList", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
 
+        public void Dispose()
+        {
+            if (_parent != null)
+            {
+                Directory.Delete(_parent, true);
+            }
+        }
+
         /// <summary>
         /// The Desktop's shipped configuration in a fresh configuration parent folder, with the DM back end's
         /// availability settings; the shell loads its application file.
         /// </summary>
-        private static ShellMainFrame OpenDesktop(string documentVault = "Available", string serviceHost = "Available")
+        private ShellMainFrame OpenDesktop(string documentVault = "Available", string serviceHost = "Available")
         {
-            string parent = Path.Combine(Path.GetTempPath(), "dmtest-" + Guid.NewGuid().ToString("N"));
-            string config = Path.Combine(parent, "Config");
+            _parent = Path.Combine(Path.GetTempPath(), "dmtest-" + Guid.NewGuid().ToString("N"));
+            string config = Path.Combine(_parent, "Config");
             foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config"), "*", SearchOption.AllDirectories))
             {
                 string target = config + file.Substring(file.IndexOf(Path.DirectorySeparatorChar + "Config" + Path.DirectorySeparatorChar) + 7);
@@ -44,7 +53,7 @@ namespace Sage.STO.DMTasks.Tests
             string server = Path.Combine(config, "Document Management", "Server.xml");
             File.WriteAllText(server, File.ReadAllText(server).Replace(">Available</Value>\n    <Value Name=\"ServiceHost\">Available<",
                 ">" + documentVault + "</Value>\n    <Value Name=\"ServiceHost\">" + serviceHost + "<"));
-            Environment.SetEnvironmentVariable("LIBRARY_MANIFEST_PARENT_FOLDER", parent);
+            Environment.SetEnvironmentVariable("LIBRARY_MANIFEST_PARENT_FOLDER", _parent);
             MessagingHostProcessController.Start();
             return new ShellMainFrame(new[] { Path.Combine(config, "Common Desktop", "Version 2.0", "ApplicationSettings.tmbs") });
         }

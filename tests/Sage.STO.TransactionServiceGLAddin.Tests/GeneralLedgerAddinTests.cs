@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Sage.STO.TransactionServiceGLAddin.Tests
 {
-    public class GeneralLedgerAddinTests
+    public class GeneralLedgerAddinTests : IDisposable
     {
         private readonly LocalMessageBoard _board = new LocalMessageBoard();
         private readonly Recorder _userMessages = new Recorder();
@@ -34,6 +34,16 @@ namespace Sage.STO.TransactionServiceGLAddin.Tests
             _addin.Setup(GltConstants.FileAbbr, null, _session);
         }
 
+        public void Dispose()
+        {
+            // The posting service writes its recap into the temporary folder.
+            string recap = _session.GetValue("RecapPath") as string;
+            if (!String.IsNullOrEmpty(recap))
+            {
+                File.Delete(recap);
+            }
+        }
+
         [Fact]
         public void BalancedBatchPostsAndItsRecapHoldsItsEntries()
         {
@@ -48,7 +58,6 @@ namespace Sage.STO.TransactionServiceGLAddin.Tests
             Assert.Equal("1000", ((XmlElement)transaction.SelectSingleNode("Credit")).GetAttribute("Account"));
             Assert.Empty(_userMessages.Messages);
             _addin.ReleaseSchema(GltConstants.FileAbbr, _session);
-            File.Delete((string)_session.GetValue("RecapPath"));
         }
 
         [Fact]
@@ -74,7 +83,6 @@ namespace Sage.STO.TransactionServiceGLAddin.Tests
             Assert.Equal("Account 6900 is inactive.", Results.allWarningsString);
             Assert.Equal("1", Results.warningMessages[0].level);
             Assert.True(File.Exists((string)_session.GetValue("RecapPath")));
-            File.Delete((string)_session.GetValue("RecapPath"));
             Assert.Equal(new[] { TaskSession.WarningMessageId + ": Account 6900 is inactive." }, _userMessages.Messages.ToArray());
         }
 

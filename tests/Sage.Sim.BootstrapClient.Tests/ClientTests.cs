@@ -9,6 +9,12 @@ namespace Sage.Sim.BootstrapClient.Tests
     [Collection("Registry")]
     public class ClientTests
     {
+        static ClientTests()
+        {
+            // Mono's machine registry in a folder beside the tests, so the real settings stay untouched.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "registry"));
+        }
+
         private static void SetSource(string folder)
         {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Timberline\\General"))

@@ -15,6 +15,8 @@ namespace Sage.UI.AppShell.Tests
     /// </summary>
     internal static class Shell
     {
+        private static readonly System.Collections.Generic.List<string> Folders = new System.Collections.Generic.List<string>();
+
         public const string Catalog =
             "<Catalog Name='Test Catalog'>" +
             "<Folder Name='Open'>" +
@@ -42,6 +44,7 @@ namespace Sage.UI.AppShell.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "shelltest-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
+            Folders.Add(folder);
             Environment.SetEnvironmentVariable("LIBRARY_MANIFEST_PARENT_FOLDER", folder);
             File.WriteAllText(Path.Combine(folder, "Catalog.xml"), catalog);
             File.WriteAllText(Path.Combine(folder, "App.tmbs"), application);
@@ -69,6 +72,18 @@ namespace Sage.UI.AppShell.Tests
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// Deletes the folders written so far; each test class calls it when a test ends.
+        /// </summary>
+        public static void DeleteFolders()
+        {
+            foreach (string folder in Folders)
+            {
+                Directory.Delete(folder, true);
+            }
+            Folders.Clear();
         }
 
         public static ShellMainFrame Open(params string[] extraArguments)

@@ -7,8 +7,13 @@ using Xunit;
 
 namespace Sage.UI.AppShell.Tests
 {
-    public class ShellStartTests
+    public class ShellStartTests : IDisposable
     {
+        public void Dispose()
+        {
+            Shell.DeleteFolders();
+        }
+
         [Fact]
         public void LoadingTheApplicationFileSetsTitleThemeColoursAndStatusBar()
         {

@@ -7,8 +7,13 @@ using Xunit;
 
 namespace Sage.UI.AppShell.Tests
 {
-    public class ShellTaskTests
+    public class ShellTaskTests : IDisposable
     {
+        public void Dispose()
+        {
+            Shell.DeleteFolders();
+        }
+
         [Fact]
         public void TaskBarShowsTheDefaultTasksAndTheCatalogFolders()
         {
