@@ -207,7 +207,8 @@ namespace Sage.Business.CRE.GeneralLedger.CommonServices
 
             msg.code = xmlNode.Attributes.GetNamedItem(CommonMessagingXml.Code).Value;
             msg.message = xmlNode.Attributes.GetNamedItem(CommonMessagingXml.Value).Value;
-            msg.level = xmlNode.Attributes.GetNamedItem(CommonMessagingXml.Level).Value;
+            // Level is not part of the documented format; a warning without it keeps an empty level.
+            msg.level = xmlNode.Attributes.GetNamedItem(CommonMessagingXml.Level)?.Value ?? "";
 
             results.warningMessages.Add(msg);
 
