@@ -87,9 +87,9 @@ namespace Sage.Business.CRE.GeneralLedger
 				_bHandlingColumnChange = true;
 				if (e.Column.ColumnName == GLServiceConstants.IntercompanyUsage)
 				{
-					// The proposed value is compared with the string "True", so only that exact
-					// string yields Both and anything else yields NotIntercompany.
-					e.Row["BSICSTS"] = e.ProposedValue.Equals("True") ? GLServiceConstants.BaseAccountIntercompanyType_Both : GLServiceConstants.BaseAccountIntercompanyType_NotIntercompany;
+					// The Boolean column proposes a boxed bool: true yields Both, and false or
+					// DBNull yields NotIntercompany.
+					e.Row["BSICSTS"] = e.ProposedValue.Equals(true) ? GLServiceConstants.BaseAccountIntercompanyType_Both : GLServiceConstants.BaseAccountIntercompanyType_NotIntercompany;
 				}
 				else if(e.Column.ColumnName.Equals("BSICSTS")
 					&& e.Row.Table.Columns.Contains(GLServiceConstants.IntercompanyUsage)

@@ -494,11 +494,19 @@ namespace Sage.Business.CRE.GeneralLedger
 
 					GetGLCompanyFromGLMAgent.AddAgent(rowManagementAgentAllCompanies);
 
-					// On the GLM path, company ids are checked for uniqueness without an
-					// in-memory-only flag. The configuration path sets that flag to true.
+					// On the GLM path, company ids are checked against stored data by calling
+					// GLCompaniesCountForCompanyId: the PAPRFX column is passed in as @companyId,
+					// and the result is read back from CompaniesCount. The configuration path
+					// checks in memory only.
 					UniqueIDValidationAgent uniqueIDValidationAgentCompanies = new UniqueIDValidationAgent();
 					uniqueIDValidationAgentCompanies.DataSetName = "GLData";
 					uniqueIDValidationAgentCompanies.DataTableName = "GLCompanies";
+					uniqueIDValidationAgentCompanies.Service = "GL_Entity_Commands";
+					uniqueIDValidationAgentCompanies.Command =
+						"GLCompaniesCountForCompanyId";
+					uniqueIDValidationAgentCompanies.ParameterMap.Add(
+						"PAPRFX", "@companyId");
+					uniqueIDValidationAgentCompanies.ReturnParamName = "CompaniesCount";
 					uniqueIDValidationAgentCompanies.SourceTableName = "GLM_MASTER_ACCOUNT_PREFIX_A";
 
 					GetGLCompanyFromGLMAgent.AddAgent(uniqueIDValidationAgentCompanies);

@@ -81,9 +81,11 @@ namespace Sage.Business.CRE.GeneralLedger
             else if (e.Column.ColumnName == this.DateColumn)
             {
                 accountValue = e.Row[this.AccountColumn].ToString();
-                // Unlike the account branch, this cast assumes the proposed value is a DateTime; a
-                // DBNull from clearing the date would throw here.
-                accountingDate = (DateTime)e.ProposedValue;
+                // As in the account branch, a cleared date (DBNull) keeps today's date.
+                if (e.ProposedValue != DBNull.Value)
+                {
+                    accountingDate = (DateTime)e.ProposedValue;
+                }
             }
  
             // An empty account skips all checks, so a date edit on a row with no account is never

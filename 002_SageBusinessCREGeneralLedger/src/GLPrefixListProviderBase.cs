@@ -75,8 +75,8 @@ namespace Sage.Business.CRE.GeneralLedger
 
 			if (this.ShowBalanceSheetPrefixesOnly)
 			{
-				// This appends to any existing filter text rather than replacing it.
-				sdv.UnderlyingDataView.RowFilter += "IsBSPrefix = 'Y'";
+				// This replaces any existing filter text, so it takes the place of a prefix filter.
+				sdv.UnderlyingDataView.RowFilter = "IsBSPrefix = 'Y'";
 			}
 			else if (!string.IsNullOrEmpty(this.BalanceSheetPrefixFilter))
 			{
@@ -84,18 +84,23 @@ namespace Sage.Business.CRE.GeneralLedger
 				// expression.
 				sdv.UnderlyingDataView.RowFilter = "BSPrefix = '" + this.BalanceSheetPrefixFilter.Replace("'", "''") + "'";
 			}
+			else
+			{
+				sdv.UnderlyingDataView.RowFilter = "";
+			}
 		}
 
 		private void PrepareForFilter()
 		{
 			if (!_bInitializedFilterData)
 			{
-				// Fills the helper columns once. Because both values are read from ValueMember,
-				// every row with a prefix is marked Y.
+				// Fills the helper columns once. A row is marked Y when its prefix is its own
+				// balance-sheet prefix.
+				GLAccountServices glAccountServices = new GLAccountServices();
 				foreach (DataRow row in this.UnfilteredDataTable.Rows)
 				{
 					string fullPrefix = row[this.ValueMember] as string;
-					string balanceSheetPrefix = row[this.ValueMember] as string;
+					string balanceSheetPrefix = glAccountServices.GetBalanceSheetPrefix(fullPrefix);
 					row["BSPrefix"] = balanceSheetPrefix;
 					row["IsBSPrefix"] = (string.Compare(balanceSheetPrefix, fullPrefix, true) == 0) ? "Y" : "N";
 				}

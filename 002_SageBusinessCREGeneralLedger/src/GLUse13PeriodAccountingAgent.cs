@@ -25,8 +25,10 @@ namespace Sage.Business.CRE.GeneralLedger
             }
             if (!useIt && workingSet.Contains(InternalGLServiceConstants.GLUses13PeriodAccounting_PrefixAUsage))
             {
-                // The presence check uses the PrefixA key but reads the PrefixAB value, so this
-                // reading only works if both keys are present.
+                useIt = (Convert.ToInt32(workingSet.GetValue(InternalGLServiceConstants.GLUses13PeriodAccounting_PrefixAUsage)) > 0);
+            }
+            if (!useIt && workingSet.Contains(InternalGLServiceConstants.GLUses13PeriodAccounting_PrefixABUsage))
+            {
                 useIt = (Convert.ToInt32(workingSet.GetValue(InternalGLServiceConstants.GLUses13PeriodAccounting_PrefixABUsage)) > 0);
             }
             if (!useIt && workingSet.Contains(InternalGLServiceConstants.GLUses13PeriodAccounting_PrefixABCUsage))

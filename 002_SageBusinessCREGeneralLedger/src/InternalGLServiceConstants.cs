@@ -33,7 +33,7 @@ namespace Sage.Business.CRE.GeneralLedger
         public const string GLAccountingPeriods_ReadOnlyPeriodsCommand = "ReadOnlyAccountingPeriods";
         /// <summary>
         /// The summarized command produces GL13PeriodAccountingUsage, which
-        /// GLUse13PeriodAccountingAgent computes from the Control_U13PA and PrefixAB*_U13PA keys.
+        /// GLUse13PeriodAccountingAgent computes from the Control_U13PA and Prefix*_U13PA keys.
         /// </summary>
         public const string GLUses13PeriodAccountingSummarized_GetCommand = "GLUses13PeriodAccounting_Summarized";        
         public const string GLUses13PeriodAccountingSummarized_Usage = "GL13PeriodAccountingUsage";

@@ -54,12 +54,11 @@ namespace Sage.Business.CRE.GeneralLedger
             if (this.DataViewName != null && this.DataViewName.Length > 0 && this.workingSet.Contains(this.DataViewName))
             {
                 DataView vw = (DataView)this.workingSet.GetValue(this.DataViewName);
-                if (vw != null)
+                // A view present without a resolvable table adds nothing.
+                if (vw != null && tb != null)
                 {
                     for(int i=0;i<vw.Count;i++)
                     {
-                        // tb is not null-checked here; a view present without a resolvable table
-                        // throws on NewRow.
                         DataRow row = tb.NewRow();
                         row.BeginEdit();
                         row["BSBASE"]  = vw[i]["Account"];

@@ -31,10 +31,11 @@ namespace Sage.Business.CRE.GeneralLedger
 
 		protected override void OnActivate()
 		{
-			// The flag must be set before the refresh, because RefreshInitialColumns returns at
-			// once while it is false.
+			// The flag must be set before the refresh, because RefreshInitialColumns and
+			// RetrieveAccountingDates return at once while it is false.
 			_bActivated = true;
 			RefreshInitialColumns();
+			RetrieveAccountingDates();
 		}
 
 
@@ -145,7 +146,7 @@ namespace Sage.Business.CRE.GeneralLedger
 			get{	return _sAccountingPeriodTableName;}
 			set{_sAccountingPeriodTableName = value;
 				// This only loads dates and subscribes after activation; a name set before
-				// activation is not retried here.
+				// activation is taken up by OnActivate.
 				RetrieveAccountingDates();
 			}
 		}
@@ -256,7 +257,7 @@ namespace Sage.Business.CRE.GeneralLedger
 								{
 									// Non-null cells are overwritten with the new default, while
 									// DBNull cells are left as they are.
-									if(System.Type.GetType("System.DbNull") != dr[sChangedVal].GetType())
+									if(System.Type.GetType("System.DBNull") != dr[sChangedVal].GetType())
 									{
 										dr[sChangedVal] = dt.Columns[sChangedVal].DefaultValue;
 									}
@@ -329,7 +330,7 @@ namespace Sage.Business.CRE.GeneralLedger
 							if(sChangedVal=="PBBLLVL" ||sChangedVal=="PBPDATE" ||sChangedVal=="PBFDATE")
 								if(dt.Columns[sChangedVal].DefaultValue!=null)
 								{
-									if(System.Type.GetType("System.DbNull") != dr[sChangedVal].GetType())
+									if(System.Type.GetType("System.DBNull") != dr[sChangedVal].GetType())
 									{
 										dr[sChangedVal] = dt.Columns[sChangedVal].DefaultValue;
 									}
@@ -361,7 +362,8 @@ namespace Sage.Business.CRE.GeneralLedger
 				this.PeriodEndingMonth = Convert.ToUInt16(tmpDt.Rows[0][GLServiceConstants.EntryMonth]);
 
 				// Later edits to the fiscal year end or the entry month flow back into these
-				// properties. Each call adds another subscription.
+				// properties. A repeated call on the same table keeps one subscription.
+				tmpDt.ColumnChanged-= new DataColumnChangeEventHandler(dt_ColumnChanged);
 				tmpDt.ColumnChanged+= new DataColumnChangeEventHandler(dt_ColumnChanged);
 
 			}
