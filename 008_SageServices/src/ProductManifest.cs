@@ -200,8 +200,8 @@ namespace Sage.Services
 		public void Save()
 		{
 			// Set before writing so the Changed event raised by this write is skipped by the
-			// watcher.
-			_saved = true;
+			// watcher; with no watcher yet, the write raises no event to skip.
+			_saved = _watcher != null;
 
 			string filename = GetFileName();
 
@@ -328,10 +328,22 @@ namespace Sage.Services
 			if (e.ChangeType == WatcherChangeTypes.Changed)
 			{
 				// Attempt a load, in the event some applications are really slow, then default this manifest
-				ProductManifest p = Load();
-				Copy(p);
+				ProductManifest p = null;
+				try
+				{
+					p = Load();
+				}
+				catch (Exception)
+				{
+					// A partly written file is read again on the Changed event of the rest of the write
+				}
 
-				p.Dispose();
+				if (p != null)
+				{
+					Copy(p);
+
+					p.Dispose();
+				}
 			}
 		}
 

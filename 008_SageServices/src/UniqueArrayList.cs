@@ -55,8 +55,8 @@ namespace Sage.Services
         /// <returns>true is equal else false.</returns>
         private bool Compare(object one, object two)
         {
-            // With no unique properties configured, every pair matches, so any second Add throws.
-            bool allUniquePropertiesMatch = true;
+            // With no unique properties configured, no pair matches, so the list takes any item.
+            bool allUniquePropertiesMatch = _uniqueProperties.Count > 0;
             foreach (string uniqueProperty in _uniqueProperties)
             {
                 // GetProperty returns null for an unknown name, and the GetValue call then throws

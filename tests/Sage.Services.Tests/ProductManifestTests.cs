@@ -21,15 +21,20 @@ namespace Sage.Services.Tests
                 Directory.Delete(_folder, true);
         }
 
-        private static void SaveSample()
+        private static ProductManifest Sample()
         {
             var manifest = new ProductManifest();
             var suite = new Suite { Name = "STO", Version = "9.5", Description = "Office", AlphaVersion = "9.5.0.12" };
             suite.Products.Add(new Product { ProductName = "Accounting", Version = "9.5.1", CurrentVersion = "9.5.2" });
             suite.SIMManagedProducts.Add(new SIMManagedProduct { Name = "Estimating", Version = "9.5.3" });
             manifest.Suites.Add(suite);
-            manifest.Save();
-            manifest.Dispose();
+            return manifest;
+        }
+
+        private static void SaveSample()
+        {
+            using (ProductManifest manifest = Sample())
+                manifest.Save();
         }
 
         [Fact]
@@ -44,6 +49,23 @@ namespace Sage.Services.Tests
                 Assert.Equal("Office", suite.Description);
                 Assert.Equal("9.5.1", suite.GetProduct("Accounting").Version);
                 Assert.Null(loaded.GetSuite("STO", "9.4"));
+            }
+        }
+
+        [Fact]
+        public void AManifestStartedWithoutAFileReloadsTheFileWrittenByAnotherProgram()
+        {
+            using (var manifest = new ProductManifest(true))
+            {
+                // Written over in place, in one write: the file changes once.
+                byte[] data = System.Text.Encoding.UTF8.GetBytes(Sample().GetData());
+                using (var stream = new FileStream(ProductManifest.GetFileName(), FileMode.Open))
+                    stream.Write(data, 0, data.Length);
+
+                DateTime end = DateTime.Now.AddSeconds(10);
+                while (manifest.GetSuite("STO", "9.5") == null && DateTime.Now < end)
+                    System.Threading.Thread.Sleep(100);
+                Assert.NotNull(manifest.GetSuite("STO", "9.5"));
             }
         }
 
@@ -88,7 +110,7 @@ namespace Sage.Services.Tests
         }
 
         [Fact]
-        public void UniqueArrayListRefusesADuplicate()
+        public void UniqueArrayListRefusesOnlyADuplicateOfItsUniqueProperties()
         {
             var suites = new ProductManifest().Suites;
             suites.Add(new Suite { Name = "STO", Version = "9.5" });
@@ -96,6 +118,11 @@ namespace Sage.Services.Tests
 
             Assert.Throws<ArgumentException>(() => suites.Add(new Suite { Name = "STO", Version = "9.5" }));
             Assert.Equal(2, suites.Count);
+
+            var any = new UniqueArrayList();
+            any.Add("one");
+            any.Add("two");
+            Assert.Equal(2, any.Count);
         }
     }
 }
