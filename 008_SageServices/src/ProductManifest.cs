@@ -112,6 +112,7 @@ namespace Sage.Services
 			finally
 			{
 				mutex.ReleaseMutex();
+				mutex.Close();
 			}
 		}
 		#endregion
@@ -141,11 +142,14 @@ namespace Sage.Services
 
 		public Suite GetSuite(string suitename, string suiteversion)
 		{
-			foreach (Suite suite in _suites)
+			lock (manifestLock)
 			{
-				if (suite.Name == suitename && suite.Version == suiteversion)
+				foreach (Suite suite in _suites)
 				{
-					return suite;
+					if (suite.Name == suitename && suite.Version == suiteversion)
+					{
+						return suite;
+					}
 				}
 			}
 
@@ -159,11 +163,14 @@ namespace Sage.Services
 		public ArrayList GetSuites(Patch.PatchStatus status)
 		{
 			ArrayList suites = new ArrayList();
-			foreach (Suite suite in _suites)
+			lock (manifestLock)
 			{
-				if (suite.HasProducts(status))
+				foreach (Suite suite in _suites)
 				{
-					suites.Add(suite);
+					if (suite.HasProducts(status))
+					{
+						suites.Add(suite);
+					}
 				}
 			}
 			return suites;
@@ -228,6 +235,7 @@ namespace Sage.Services
 			finally
 			{
 				mutex.ReleaseMutex();
+				mutex.Close();
 			}
 
 			// Start the FileSystemWatcher to watch for changes to the manifest if not
@@ -282,6 +290,7 @@ namespace Sage.Services
 				finally
 				{
 					mutex.ReleaseMutex();
+					mutex.Close();
 				}
 			}
 
@@ -353,10 +362,13 @@ namespace Sage.Services
 		/// </summary>
 		private void Copy(ProductManifest p)
 		{
-			_suites.Clear();
-			foreach (Suite s in p.Suites)
+			lock (manifestLock)
 			{
-				_suites.Add(s);
+				_suites.Clear();
+				foreach (Suite s in p.Suites)
+				{
+					_suites.Add(s);
+				}
 			}
 		}
 
@@ -377,8 +389,8 @@ namespace Sage.Services
 		{
 			if (_watcher != null)
 			{
-				// Disposing only detaches the handler; the watcher itself stays alive.
 				_watcher.Changed -= _changeMethod;
+				_watcher.Dispose();
 			}
 		}
 		#endregion
@@ -1159,9 +1171,9 @@ namespace Sage.Services
         {
             string version = string.Empty;
 
-            // Names containing the prefix anywhere are routed to the SIM managed lookup, which
-            // strips only a leading prefix.
-            if (productname.Contains(SIM_MANAGED_PRODUCTS_PREFIX))
+            // Names starting with the prefix are routed to the SIM managed lookup, which strips
+            // the prefix.
+            if (productname.StartsWith(SIM_MANAGED_PRODUCTS_PREFIX, StringComparison.Ordinal))
             {
                 version = GetSIMManagedProductVersion(suitename, suiteversion, productname);
             }
@@ -1273,7 +1285,7 @@ namespace Sage.Services
             string returnVal = string.Empty;
             string SIMManagedProductNameVar = string.Empty;
 
-            if (SIMManagedProductName.Contains(SIM_MANAGED_PRODUCTS_PREFIX))
+            if (SIMManagedProductName.StartsWith(SIM_MANAGED_PRODUCTS_PREFIX, StringComparison.Ordinal))
             {
                 //Remove the SIM Managed Prefix string "SIMManagedProducts." from the product name to get
                 //the actual product name
