@@ -140,8 +140,10 @@ namespace Sage.Environment.Verification.Internal
 
 					Program.ConditionalTrace(String.Format("Launching SSV with [{0}]", processStartInfo.Arguments));
 
-					// Launch a new instance of SSV which will run the system check for us.
-					Process.Start(processStartInfo);
+					// Launch a new instance of SSV which will run the system check for us; its process handle is closed at once.
+					using (Process.Start(processStartInfo))
+					{
+					}
 
 					// Wait for the new instance to tell us it is ready to run the system
 					// check.  If we waited forever for it to respond and something goes wrong,
@@ -227,8 +229,10 @@ namespace Sage.Environment.Verification.Internal
 
 					Program.ConditionalTrace(String.Format("Launching SSV with [{0}]", processStartInfo.Arguments));
 
-					// Launch a new instance of SSV which will run the problem fixer for us.
-					Process remoteHost = Process.Start(processStartInfo);
+					// Launch a new instance of SSV which will run the problem fixer for us; its process handle is closed at once.
+					using (Process.Start(processStartInfo))
+					{
+					}
             
 					// Wait for the new instance to tell us it is ready to run the problem
 					// fixer.  If we waited forever for it to respond and something goes wrong,
@@ -250,7 +254,9 @@ namespace Sage.Environment.Verification.Internal
 							// If the problem fixer crashes or otherwise doesn't respond, we'll get this exception.
 						catch (RemotingException exception)
 						{
-							result = proxyProblemFixer.AbnormalExecutionResult;
+							// The proxy no longer answers, so a local instance of the problem fixer gives the result.
+							string[] typeProviderLoadInfo = problemFixerInfo.TypeName.Split(new char[] { ',' }, 2);
+							result = ((IProblemFixer)Activator.CreateInstance(typeProviderLoadInfo[1].Trim(), typeProviderLoadInfo[0].Trim()).Unwrap()).AbnormalExecutionResult;
 							Program.WriteErrorLogException(exception);
 						}
 					}
@@ -281,12 +287,14 @@ namespace Sage.Environment.Verification.Internal
 		/// <returns></returns>
 		private static IpcServerChannel SetUpServerChannelForSessionId(string sessionId)
 		{
+			// Full is needed to receive the client's argument provider, which is passed by reference;
+			// so only the current user, whom the client process runs as, may connect.
 			BinaryServerFormatterSinkProvider sinkProvider = new BinaryServerFormatterSinkProvider();
 			sinkProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
 
 			System.Collections.Specialized.ListDictionary channelProperties = new System.Collections.Specialized.ListDictionary();
 			channelProperties.Add("portName", ServerChannelPortNameForSessionId(sessionId));
-			IpcServerChannel channel = new IpcServerChannel(channelProperties, sinkProvider, AllowEveryoneSecurityDescriptor);
+			IpcServerChannel channel = new IpcServerChannel(channelProperties, sinkProvider, CurrentUserSecurityDescriptor);
 			ChannelServices.RegisterChannel(channel, false);
 			
 			return channel;
@@ -299,8 +307,10 @@ namespace Sage.Environment.Verification.Internal
 		/// <returns></returns>
 		private static IpcServerChannel SetUpCallbackServerChannel()
 		{
+			// The remote host only calls the argument provider back, with strings, string lists and
+			// booleans, which the low filter level reads.
 			BinaryServerFormatterSinkProvider sinkProvider = new BinaryServerFormatterSinkProvider();
-			sinkProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
+			sinkProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
 
 			System.Collections.Specialized.ListDictionary channelProperties = new System.Collections.Specialized.ListDictionary();
 			channelProperties.Add("portName", CallbackServerChannelPortName);
@@ -321,6 +331,17 @@ namespace Sage.Environment.Verification.Internal
 					null, null, null, discretionaryAcl);
 
 				return descriptor;
+			}
+		}
+
+		private static CommonSecurityDescriptor CurrentUserSecurityDescriptor
+		{
+			get
+			{
+				DiscretionaryAcl discretionaryAcl = new DiscretionaryAcl(false, false, 1);
+				discretionaryAcl.AddAccess(AccessControlType.Allow, WindowsIdentity.GetCurrent().User, -1, InheritanceFlags.None, PropagationFlags.None);
+				return new CommonSecurityDescriptor(false, false, ControlFlags.OwnerDefaulted | ControlFlags.GroupDefaulted | ControlFlags.DiscretionaryAclPresent,
+					null, null, null, discretionaryAcl);
 			}
 		}
 
