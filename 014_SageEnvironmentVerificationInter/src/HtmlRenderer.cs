@@ -351,6 +351,13 @@ namespace Sage.Environment.Verification.Internal
                                 result = result.Replace("{Resolution}", string.Empty);
                                 break;
 
+                            case SystemCheckResultCode.SoftErrorEncountered:
+                                result = result.Replace("{StatusHtmlFragment}", Constants.ResultsFileFailedStatusHtmlFragment);
+                                result = result.Replace("{Status}", Strings.DetailsAreaStatusMessage_SoftError /*Do not localize*/);
+                                result = result.Replace("{ResolutionCaption}", string.Empty);
+                                result = result.Replace("{Resolution}", string.Empty);
+                                break;
+
                             case SystemCheckResultCode.FailedCheck:
                                 result = result.Replace("{StatusHtmlFragment}", Constants.ResultsFileFailedStatusHtmlFragment);
                                 result = result.Replace("{Status}", Strings.DetailsAreaStatusMessage_Failed /*Do not localize*/);
@@ -403,6 +410,15 @@ namespace Sage.Environment.Verification.Internal
                             result = result.Replace("{AdditionalInformationCaption}", string.Empty);
                             result = result.Replace("{AdditionalInformation}", string.Empty);
                         }
+                    }
+                    else
+                    {
+                        result = result.Replace("{StatusHtmlFragment}", Strings.DetailsAreaStatusMessage_NotRun /*Do not localize*/);
+                        result = result.Replace("{Message}", string.Empty);
+                        result = result.Replace("{ResolutionCaption}", string.Empty);
+                        result = result.Replace("{Resolution}", string.Empty);
+                        result = result.Replace("{AdditionalInformationCaption}", string.Empty);
+                        result = result.Replace("{AdditionalInformation}", string.Empty);
                     }
                 }
 

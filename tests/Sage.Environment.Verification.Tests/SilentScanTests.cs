@@ -163,25 +163,44 @@ namespace Sage.Environment.Verification.Tests
             }
         }
 
+        /// <summary>The result of a check that could not tell whether the system passes.</summary>
+        private sealed class SoftErrorResult : ISystemCheckResult
+        {
+            public string SystemCheckId { get { return "soft"; } }
+            public string SystemCheckTitle { get { return "Broken Check"; } }
+            public SystemCheckResultCode ResultCode { get { return SystemCheckResultCode.SoftErrorEncountered; } }
+            public string ResultSummaryDescription { get { return "could not tell"; } }
+            public SystemCheckFailureInfo FailureInfo { get { return null; } }
+            public ReadOnlyCollection<IDetailsItem> DetailItems { get { return new List<IDetailsItem>().AsReadOnly(); } }
+        }
+
         [Fact]
         public void ResultRowsFollowTheResults()
         {
             AnyContextCheck passing = new AnyContextCheck();
             ActivateOnlyCheck failing = new ActivateOnlyCheck();
             SystemCheckInfo passed = new SystemCheckInfo("a", passing, ExecutionTier.Tier1);
+            SystemCheckInfo softError = new SystemCheckInfo("a", new BrokenCheck(), ExecutionTier.Tier1);
+            SystemCheckInfo notRun = new SystemCheckInfo("a", new SystemVerifierConfigurationCheck(), ExecutionTier.Tier1);
             SystemCheckInfo failed = new SystemCheckInfo("a", failing, ExecutionTier.Tier1);
             passed.UpdateState(new SystemCheckStateUpdateEventArgs(0, SystemCheckState.CheckFinished,
                 SystemCheckResult.CreatePassResult(passing, "all good")));
-            failed.UpdateState(new SystemCheckStateUpdateEventArgs(1, SystemCheckState.CheckFinished,
+            softError.UpdateState(new SystemCheckStateUpdateEventArgs(1, SystemCheckState.CheckFinished, new SoftErrorResult()));
+            failed.UpdateState(new SystemCheckStateUpdateEventArgs(3, SystemCheckState.CheckFinished,
                 SystemCheckResult.CreateFailResult(failing, "bad", Array.AsReadOnly(new[] { "detail line" }), new SystemCheckFailureInfo("do this"))));
             string file = Path.Combine(_scanFolder.Value, "r", "r.html");
 
             Program.ClearErrorLog();
             new HtmlRenderer(System.Drawing.SystemFonts.DialogFont).SaveResultsToFile(file, DateTime.Now,
-                Array.AsReadOnly(new[] { passed, failed }));
+                Array.AsReadOnly(new[] { passed, softError, notRun, failed }));
 
+            // A soft error and a check that has not run keep their own status and message.
             string html = File.ReadAllText(file);
-            Assert.Matches("Any Context Check</a></td><td><span class=\"succeeded\">Succeeded</span>[^$]*Activate Only Check</a></td><td><span class=\"failed\">Failed", html);
+            Assert.Matches("Any Context Check</a></td><td><span class=\"succeeded\">Succeeded</span>[^$]*" +
+                "Broken Check</a></td><td><span class=\"failed\">Failed without error</span>[^$]*" +
+                "General System Configuration Check</a></td><td>Not Run</td>[^$]*Activate Only Check</a></td><td><span class=\"failed\">Failed", html);
+            Assert.Contains("<td>could not tell</td>", html);
+            Assert.Single(Regex.Matches(html, "<td>bad</td>").Cast<Match>());
             Assert.Contains("<td>do this</td>", html);
             Assert.Contains("<pre>detail line</pre>", html);
             Assert.DoesNotContain("{", html.Substring(html.IndexOf("<body>")));
