@@ -406,9 +406,11 @@ namespace Sage.Environment.Verification.Internal
 
         private void DisplayAdditionalInformation(int resultIndex)
         {
-            AdditionalInformationForm form = new AdditionalInformationForm();
-            form.Result = _systemCheckInfo[resultIndex].SystemCheckResult;
-            form.ShowDialog();
+            using (AdditionalInformationForm form = new AdditionalInformationForm())
+            {
+                form.Result = _systemCheckInfo[resultIndex].SystemCheckResult;
+                form.ShowDialog();
+            }
         }
 #endregion
 

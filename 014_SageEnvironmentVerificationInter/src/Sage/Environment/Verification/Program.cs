@@ -149,14 +149,24 @@ namespace Sage.Environment.Verification {
                     System.Threading.Mutex mutex = new System.Threading.Mutex(false, "Global\\SSVMutex");
                     SilentModeEngineEventsSubscriber silentModeEngineEventsSubscriber = new SilentModeEngineEventsSubscriber(systemChecks);
                     
-                    // Blocks with no timeout until any other silent scan has released the mutex.
-                    mutex.WaitOne();
+                    // Blocks with no timeout until any other silent scan has released the mutex. A
+                    // scan that ended without releasing it leaves it abandoned; the wait takes it all
+                    // the same.
+                    try {
+                        mutex.WaitOne();
+                    }
+                    catch (System.Threading.AbandonedMutexException) {
+                    }
 
-                    engine.Start(new ArgumentProvider(), silentModeEngineEventsSubscriber, systemChecks);
+                    try {
+                        engine.Start(new ArgumentProvider(), silentModeEngineEventsSubscriber, systemChecks);
 
-                    engine.WaitUntilStopped();
-
-                    mutex.ReleaseMutex();
+                        engine.WaitUntilStopped();
+                    }
+                    finally {
+                        mutex.ReleaseMutex();
+                        mutex.Close();
+                    }
                 }
 
                 HtmlRenderer htmlRenderer = new HtmlRenderer(System.Drawing.SystemFonts.DialogFont);
