@@ -287,14 +287,12 @@ namespace Sage.Environment.Verification.Internal
 		/// <returns></returns>
 		private static IpcServerChannel SetUpServerChannelForSessionId(string sessionId)
 		{
-			// Full is needed to receive the client's argument provider, which is passed by reference;
-			// so only the current user, whom the client process runs as, may connect.
 			BinaryServerFormatterSinkProvider sinkProvider = new BinaryServerFormatterSinkProvider();
 			sinkProvider.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Full;
 
 			System.Collections.Specialized.ListDictionary channelProperties = new System.Collections.Specialized.ListDictionary();
 			channelProperties.Add("portName", ServerChannelPortNameForSessionId(sessionId));
-			IpcServerChannel channel = new IpcServerChannel(channelProperties, sinkProvider, CurrentUserSecurityDescriptor);
+			IpcServerChannel channel = new IpcServerChannel(channelProperties, sinkProvider, AllowEveryoneSecurityDescriptor);
 			ChannelServices.RegisterChannel(channel, false);
 			
 			return channel;
@@ -331,17 +329,6 @@ namespace Sage.Environment.Verification.Internal
 					null, null, null, discretionaryAcl);
 
 				return descriptor;
-			}
-		}
-
-		private static CommonSecurityDescriptor CurrentUserSecurityDescriptor
-		{
-			get
-			{
-				DiscretionaryAcl discretionaryAcl = new DiscretionaryAcl(false, false, 1);
-				discretionaryAcl.AddAccess(AccessControlType.Allow, WindowsIdentity.GetCurrent().User, -1, InheritanceFlags.None, PropagationFlags.None);
-				return new CommonSecurityDescriptor(false, false, ControlFlags.OwnerDefaulted | ControlFlags.GroupDefaulted | ControlFlags.DiscretionaryAclPresent,
-					null, null, null, discretionaryAcl);
 			}
 		}
 
