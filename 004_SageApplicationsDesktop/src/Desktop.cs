@@ -182,9 +182,19 @@ namespace Sage.Applications.Desktop
                 // and shown to the user.
                 String message = String.Format(Strings.CriticalErrorHasOccuredFormat, exception.Message);
                 EventLogger.WriteMessage(Assembly.GetExecutingAssembly().GetName().Name, message, MessageType.Error);
+                String title;
+                try
+                {
+                    title = ProductName;
+                }
+                catch (Exception)
+                {
+                    // The failure may be that of the configuration file, which then gives no title.
+                    title = AssemblyName;
+                }
                 MessageBox.Show
                     (message,
-                    ProductName,
+                    title,
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Stop);
             }
@@ -241,13 +251,14 @@ namespace Sage.Applications.Desktop
         /// Forces the splashscreen to be relased
         /// </summary>
         /// <param name="state"></param>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         private static void SplashScreenRelease(object state)
         {
             // Release the Splash Screen after the specified amount of time
             if (_splashScreen != null)
             {
-                // This can be reached from the timer thread and from Main's finally. Each field is
-                // nulled after release so a repeat call skips it.
+                // This can be reached from the timer thread and from Main's finally, one call at a
+                // time. Each field is nulled after release so a repeat call skips it.
                 Marshal.ReleaseComObject(_splashScreen);
                 _splashScreen = null;
             }
