@@ -140,6 +140,8 @@ namespace Sage.UI.AppShell
                         { }
                     }
                 }
+                // Skipped instances leave no empty places at the end.
+                Array.Resize(ref tasks, count);
                 return tasks;
             }
         }
@@ -263,7 +265,7 @@ namespace Sage.UI.AppShell
         public ITaskInstance Register(ITask task, int runningProcessId)
         {
             // The list is created on first registration and removed by Unregister once it is
-            // empty, so every stored list holds at least one instance.
+            // empty; RunningTaskInstances may leave it empty when it drops exited instances.
             ArrayList taskList = (ArrayList)_registry[task.ID];
             if (taskList == null)
             {
@@ -439,7 +441,8 @@ namespace Sage.UI.AppShell
                 validInstanceList.CopyTo(taskList);
                 if (instanceList.Count != validInstanceList.Count)
                 {
-                    instanceList = validInstanceList;
+                    instanceList.Clear();
+                    instanceList.AddRange(validInstanceList);
                 }
             }
             return taskList;

@@ -562,12 +562,18 @@ namespace Sage.UI.AppShell
                 ShellStateManager.LoadWindowState((ShellMainFrame)_hostWindow);
                 Application.DoEvents();
                 // Painting is held off while the window is shown and its saved layout is applied,
-                // so intermediate layouts are not drawn. If LoadAppState throws, the lock is left
-                // on.
+                // so intermediate layouts are not drawn. The lock is released even when
+                // LoadAppState throws.
                 LockWindowUpdate((int)((Form)_hostWindow).Handle);
-                ((Form)_hostWindow).Visible = true;
-                ShellStateManager.LoadAppState((ShellMainFrame)_hostWindow);
-                LockWindowUpdate(0);
+                try
+                {
+                    ((Form)_hostWindow).Visible = true;
+                    ShellStateManager.LoadAppState((ShellMainFrame)_hostWindow);
+                }
+                finally
+                {
+                    LockWindowUpdate(0);
+                }
                 LoadAppDrivers(document);
                 ((IAppShell)_hostWindow).LocalMessageBoard.SendMessage(new MessageTypeDescriptor(tsAppShellMessages.APP_DRIVERS_LOADED).Xml, null);
                 ((IAppShell)_hostWindow).LocalMessageBoard.SendMessage(new MessageTypeDescriptor(tsAppShellMessages.APP_DRIVERS_INITIALIZATION_COMPLETE).Xml, null);

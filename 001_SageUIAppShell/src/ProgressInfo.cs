@@ -163,7 +163,7 @@ namespace Sage.UI.AppShell
             // bound leaves IsActive unchanged.
             if (_currentValue == _minValue)
             {
-                _isActive = true;;
+                _isActive = false;
             }
         }
     }

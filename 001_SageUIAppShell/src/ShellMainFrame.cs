@@ -142,7 +142,7 @@ public class ContentWindowCollection : MarshalByRefObject, Sage.UI.AppShell.Inte
 		// The current window is switched before the closing window is removed, so the host is
 		// never left showing a closed window. The previous tab is preferred, then the next one,
 		// and the host is cleared when this was the only window.
-		if (info.Window.ID == _currentContentWindow!.ID)
+		if (info.Window.ID == _currentContentWindow?.ID)
 		{
 			// try to move to the next tab, if one exists
 			if (index > 0)
@@ -257,7 +257,7 @@ public class ContentWindowCollection : MarshalByRefObject, Sage.UI.AppShell.Inte
 
 }
 
-internal class ContentWindowEnumerator : IEnumerator
+internal class ContentWindowEnumerator : IEnumerator, IDisposable
 {
 	#region Fields ------------------------------------------------------------------------------
 
@@ -274,9 +274,8 @@ internal class ContentWindowEnumerator : IEnumerator
 		ArgumentValidator.ValidateNonNullReference(collection, "Collection",
 			"ShellContentWindowEnumerator");
 		_collection = collection;
-		// The enumerator subscribes to ListChanged so it can detect modification. The subscription
-		// is never removed, so the collection keeps a reference to every enumerator it has handed
-		// out.
+		// The enumerator subscribes to ListChanged so it can detect modification, until it is
+		// disposed (foreach disposes it at the end).
 		_collection.ListChanged += new System.ComponentModel.ListChangedEventHandler(OnCollectionChanged);
 	}
 
@@ -293,6 +292,11 @@ internal class ContentWindowEnumerator : IEnumerator
 	#endregion //Constructors --------------------------------------------------------------------
 
 	#region Methods -----------------------------------------------------------------------------
+
+	public void Dispose()
+	{
+		_collection.ListChanged -= new System.ComponentModel.ListChangedEventHandler(OnCollectionChanged);
+	}
 
 	public void Reset()
 	{
@@ -365,6 +369,9 @@ internal class ShellImageManager : Sage.Drawing.IImageManager, Sage.Drawing.IIco
 
     [DllImport("user32.dll")]
     private static extern IntPtr CopyIcon(IntPtr hIcon);
+
+    [DllImport("user32.dll")]
+    private static extern bool DestroyIcon(IntPtr hIcon);
 
     private readonly SortedList _imageIndexes = new SortedList();
     private readonly SortedList _largeIcons = new SortedList();
@@ -467,12 +474,13 @@ internal class ShellImageManager : Sage.Drawing.IImageManager, Sage.Drawing.IIco
     private int AddIconToImageLists(IntPtr iconHandle)
     {
         System.Drawing.Icon? icon = null, smallIcon=null, largeIcon=null;
+        IntPtr iconCopy = IntPtr.Zero;
         try
         {
             // The handle is copied with CopyIcon, so the caller keeps ownership of the handle it
-            // passed in. The temporary Icon built from the copy is disposed in the finally block,
-            // while the 16x16 and 32x32 icons made from it are stored.
-            icon = System.Drawing.Icon.FromHandle(CopyIcon(iconHandle));
+            // passed in. The temporary Icon built from the copy and the copy are freed in the
+            // finally block, while the 16x16 and 32x32 icons made from it are stored.
+            icon = System.Drawing.Icon.FromHandle(iconCopy = CopyIcon(iconHandle));
             smallIcon = new System.Drawing.Icon(icon, 16, 16);
             largeIcon = new System.Drawing.Icon(icon, 32, 32);
             // The small list is always locked before the large list. Any other code taking both
@@ -512,6 +520,7 @@ internal class ShellImageManager : Sage.Drawing.IImageManager, Sage.Drawing.IIco
         finally
         {
             if (icon != null) { icon.Dispose(); }
+            if (iconCopy != IntPtr.Zero) { DestroyIcon(iconCopy); }
         }
     }
 

@@ -93,6 +93,18 @@ HICON CopyIcon(HICON icon)
     return copy;
 }
 
+/* DestroyIcon (the shell's image manager, 001): frees an icon that CopyIcon made, a libgdiplus image. */
+int32_t DestroyIcon(HICON icon)
+{
+    static int (*dispose_image)(void *);
+    if (dispose_image == NULL) {
+        void *gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY);
+        if (gdiplus != NULL)
+            *(void **)(&dispose_image) = dlsym(gdiplus, "GdipDisposeImage");
+    }
+    return icon != NULL && dispose_image != NULL && dispose_image(icon) == 0;
+}
+
 /* PostMessage (012's "What's This?" button posts WM_SYSCOMMAND/SC_CONTEXTHELP to its form): Mono's windows
    take no Win32 messages, so the message is accepted for a window handle, as Windows answers a post to a
    live window, and not delivered. */

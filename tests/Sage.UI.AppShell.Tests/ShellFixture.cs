@@ -98,7 +98,7 @@ namespace Sage.UI.AppShell.Tests
 
     public class TestWindow : IContentWindow
     {
-        public static bool RefuseClose;
+        public static bool RefuseClose, FailShow;
         public readonly Panel Panel = new Panel();
         private readonly string _id = Guid.NewGuid().ToString();
         public int Shows, Closes;
@@ -109,7 +109,7 @@ namespace Sage.UI.AppShell.Tests
         public int GetWindow() { return (int)Panel.Handle; }
         public string GetName() { return "Window " + _id; }
         public int GetIcon() { return 0; }
-        public void Show() { Shows++; }
+        public void Show() { Shows++; if (FailShow) throw new InvalidOperationException("Show failed"); }
         public void Hide() { }
         public bool CanHide() { return true; }
         public bool CanClose() { return !RefuseClose; }

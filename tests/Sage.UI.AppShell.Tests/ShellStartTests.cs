@@ -115,6 +115,20 @@ namespace Sage.UI.AppShell.Tests
         }
 
         [Fact]
+        public void RunningTasksLeaveOutInstancesWhoseProcessHasExited()
+        {
+            ActiveTaskRegistry registry = new ActiveTaskRegistry();
+            ITask task = new TestTask();
+            using (System.Diagnostics.Process exited = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("true") { UseShellExecute = false }))
+            {
+                exited.WaitForExit();
+                registry.Register(task, exited.Id);
+            }
+            registry.Register(task, System.Diagnostics.Process.GetCurrentProcess().Id);
+            Assert.Equal(new ITask[] { task }, registry.RunningTasks);
+        }
+
+        [Fact]
         public void PrimaryWindowsOpenAtTheFrontAndSecondaryOnesAtTheEnd()
         {
             using (ShellMainFrame shell = Shell.Open())

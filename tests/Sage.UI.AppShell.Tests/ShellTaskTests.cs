@@ -70,6 +70,27 @@ namespace Sage.UI.AppShell.Tests
         }
 
         [Fact]
+        public void AWindowThatFailedToShowCanBeClosed()
+        {
+            using (ShellMainFrame shell = Shell.Open())
+            {
+                TestWindow window = new TestWindow();
+                TestWindow.FailShow = true;
+                try
+                {
+                    Assert.Throws<InvalidOperationException>(() => shell.ContentWindows.AddWindow(new TestTask(), window));
+                }
+                finally
+                {
+                    TestWindow.FailShow = false;
+                }
+                shell.CloseCurrentContentWindow();
+                Assert.Equal(1, window.Closes);
+                Assert.Equal(0, shell.ContentWindows.Count);
+            }
+        }
+
+        [Fact]
         public void StartupTaskRunsOnceTheShellHasLoaded()
         {
             using (ShellMainFrame shell = Shell.Open("-st=B"))
