@@ -130,7 +130,10 @@ namespace Sage.CRE.PJMoveJobsBusiness
                     XmlDocument originalDoc = new XmlDocument();
                     // With no related table chosen, the full embedded move definition is returned
                     // unpruned.
-                    originalDoc.Load(this.GetType().Assembly.GetManifestResourceStream(this.GetType().Assembly.GetName().Name + ".PJJobsMove.xml"));
+                    using (System.IO.Stream stream = this.GetType().Assembly.GetManifestResourceStream(this.GetType().Assembly.GetName().Name + ".PJJobsMove.xml"))
+                    {
+                        originalDoc.Load(stream);
+                    }
 
                     return originalDoc;
                 }
@@ -145,6 +148,7 @@ namespace Sage.CRE.PJMoveJobsBusiness
 
                     XmlDocument xd = new XmlDocument();
                     xd.Load(reader);
+                    reader.Close();
 
                     System.Xml.XPath.XPathNavigator xn = xd.CreateNavigator();
 
@@ -170,8 +174,8 @@ namespace Sage.CRE.PJMoveJobsBusiness
 
                     // Each pass scans tables until one lists currentSearchTable as a related
                     // table, then climbs to that table and searches again from the start, so the
-                    // walk ends only when the job table is reached; a chain that never reaches it
-                    // never ends the loop.
+                    // walk ends when the job table is reached, or when no table lists
+                    // currentSearchTable.
                     while (continueLoop)
                     {
                         // The iterator is re-created because siblings were deleted from the
@@ -301,6 +305,16 @@ namespace Sage.CRE.PJMoveJobsBusiness
                                 }
                             }
                         }
+                        else
+                        {
+                            // No table lists currentSearchTable: the chain ends there, and the job
+                            // table chosen itself is its whole chain.
+                            if (currentSearchTable.Equals(this.TableID))
+                            {
+                                validCollection.Add(this.TableID);
+                            }
+                            continueLoop = false;
+                        }
                     }
 
                     //remove all relations that didn't lead back to chain
@@ -336,8 +350,6 @@ namespace Sage.CRE.PJMoveJobsBusiness
                             iterator.Current.DeleteSelf();
                         }
                     }
-
-                    reader.Close();
 
                     return xd;
                 }
