@@ -25,45 +25,49 @@ namespace Sage.STO.DMTasks
             if (!_dmTaskExecuting) {
                 _dmTaskExecuting = true;
 
-                bool task_success = true;
+                try {
+                    bool task_success = true;
 
-                // TaskStart is sent only when this window is not already open in the shell. An
-                // open window skips straight to the base execution.
-                if (false == _appshell.ContentWindows.Contains(_contentWindow.ID)) {
-                    IMessageTypeDescriptor startTaskDescriptor = new MessageTypeDescriptor("DocumentManagement.TaskStart");
-                    startTaskDescriptor.ExtendedXml = "<Task Id='" + _ID + "'/>";
-                    string rc = _appshell.LocalMessageBoard.SendMessage(startTaskDescriptor.Xml, null);
+                    // TaskStart is sent only when this window is not already open in the shell. An
+                    // open window skips straight to the base execution.
+                    if (false == _appshell.ContentWindows.Contains(_contentWindow.ID)) {
+                        IMessageTypeDescriptor startTaskDescriptor = new MessageTypeDescriptor("DocumentManagement.TaskStart");
+                        startTaskDescriptor.ExtendedXml = "<Task Id='" + _ID + "'/>";
+                        string rc = _appshell.LocalMessageBoard.SendMessage(startTaskDescriptor.Xml, null);
 
-                    MessageResponseCollection taskStartResponse = new MessageResponseCollection(rc);
-                    if (0 < taskStartResponse.ErrorCount) {
-                        // Error 10061 gets a dedicated restart message. Any other first error is
-                        // shown with its XML escaping removed.
-                        if (taskStartResponse.Errors[0].Message.Contains("TCP error code 10061:")) {
-                            MessageBox.Show(Resources.DMTasks.msgRestartIIS, Resources.DMTasks.msgAppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageResponseCollection taskStartResponse = new MessageResponseCollection(rc);
+                        if (0 < taskStartResponse.ErrorCount) {
+                            // Error 10061 gets a dedicated restart message. Any other first error is
+                            // shown with its XML escaping removed.
+                            if (taskStartResponse.Errors[0].Message.Contains("TCP error code 10061:")) {
+                                MessageBox.Show(Resources.DMTasks.msgRestartIIS, Resources.DMTasks.msgAppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }
+                            else {
+                                Sage.STO.DMPresentation.Utils.CommonUIFunctions.DMMessageBox((Control)_appshell, XmlStringEscape.UnEscape(taskStartResponse.Errors[0].Message), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            }
+
+                            task_success = false;
                         }
-                        else {
-                            Sage.STO.DMPresentation.Utils.CommonUIFunctions.DMMessageBox((Control)_appshell, XmlStringEscape.UnEscape(taskStartResponse.Errors[0].Message), MessageBoxButtons.OK, MessageBoxIcon.Error);
-                        }
 
-                        task_success = false;
+                        if (task_success) {
+                            // Register the task in the active task registry
+                            lock (ActiveTaskRegistry) {
+                                ActiveTaskRegistry.Register(this, ProcessId);
+                            }
+                        }
                     }
 
                     if (task_success) {
-                        // Register the task in the active task registry
-                        lock (ActiveTaskRegistry) {
-                            ActiveTaskRegistry.Register(this, Process.GetCurrentProcess().Id);
-                        }
+                        base.ExecuteTask(outerTask);
                     }
-                }
 
-                if (task_success) {
-                    base.ExecuteTask(outerTask);
+                    // Runs queued input while the flag is still set, so repeat clicks made during
+                    // execution are dropped.
+                    Application.DoEvents();
                 }
-
-                // Runs queued input while the flag is still set, so repeat clicks made during
-                // execution are dropped.
-                Application.DoEvents();
-                _dmTaskExecuting = false;
+                finally {
+                    _dmTaskExecuting = false;
+                }
             }
         }
     }

@@ -22,8 +22,9 @@ namespace Sage.STO.DMTasks {
 		protected override void DoCleanUpOnClose(bool closeContentWindow) {
 
 			IMessageTypeDescriptor typeDescriptor = new MessageTypeDescriptor("DocumentManagement.RefreshSettings");
-			// Posted before base cleanup, so settings listeners refresh once the wizard closes.
-			AppShell.LocalMessageBoard.PostMessage(typeDescriptor.Xml, _dm, null);
+			// Sent before base cleanup, which disposes the document manager, so settings listeners
+			// refresh with it as the wizard closes.
+			AppShell.LocalMessageBoard.SendMessage(typeDescriptor.Xml, _dm);
 
 			base.DoCleanUpOnClose(closeContentWindow);
 		}

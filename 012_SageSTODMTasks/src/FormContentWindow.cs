@@ -345,8 +345,12 @@ namespace Sage.STO.DMTasks
 			// The static event is subscribed only around Make, so only this window's creation
 			// shows the progress dialog.
 			DocumentManager.ConnectionCacheUpdate += new EventHandler<WorkerHandlerEventArgs>(OnConnectionCacheUpdate);
-			_documentManager = DocumentManager.Make(dataFolder, userId, password);
-			DocumentManager.ConnectionCacheUpdate -= new EventHandler<WorkerHandlerEventArgs>(OnConnectionCacheUpdate);
+			try {
+				_documentManager = DocumentManager.Make(dataFolder, userId, password);
+			}
+			finally {
+				DocumentManager.ConnectionCacheUpdate -= new EventHandler<WorkerHandlerEventArgs>(OnConnectionCacheUpdate);
+			}
 
 			return _documentManager;
 		}
@@ -354,6 +358,8 @@ namespace Sage.STO.DMTasks
 		// ----------------------------------------------------------
 		// AddToolBarButtons()
 		protected void AddToolBarButtons() {
+			// The active window takes the help message, so it never goes to a closed window.
+			AppShell.LocalMessageBoard.TargetCache.AddRunningTarget(_whatsThisHelpMsgId, this);
 			// Items are added only while the shared list is empty. Later activations reuse them.
 			if(_toolBarButtonIdList.Count == 0) {
 				IToolBar toolBar = AppShell.ToolBar;
@@ -366,8 +372,6 @@ namespace Sage.STO.DMTasks
 
 				IToolBarButton whatsThisButton = itemFactory.CreateButton(WhatsThisHelpIconIndex,
 					Resources.DMTasks.btnWhatsThis, _whatsThisHelpMsgId, this.ID, System.Guid.NewGuid().ToString());
-				// Registers for the help message before the button is appended.
-				AppShell.LocalMessageBoard.TargetCache.AddRunningTarget(_whatsThisHelpMsgId, this);
 				toolBar.Append(whatsThisButton);
 
 				_toolBarButtonIdList.Add(whatsThisButton.ID);
@@ -375,12 +379,12 @@ namespace Sage.STO.DMTasks
 		}
 
 		protected void RemoveToolBarButtons() {
+			AppShell.LocalMessageBoard.TargetCache.RemoveRunningTarget(_whatsThisHelpMsgId, this);
 			// Removal waits until no DM form is alive; otherwise deactivating one window would
 			// strip buttons that another still uses.
 			if((_toolBarButtonIdList.Count > 0) && (_dmContentWindowCount == 0)) {  // only remove after all formWindows closed and there is nothing that can use them.
 
 				Trace.WriteLine(string.Format(CultureInfo.InvariantCulture, "!!!!!!Form content window count={0}", _dmContentWindowCount));
-				AppShell.LocalMessageBoard.TargetCache.RemoveRunningTarget(_whatsThisHelpMsgId, this);
 				IToolBar toolBar = AppShell.ToolBar;
 				foreach(string toolBarItemId in _toolBarButtonIdList) {
 					toolBar.Remove(toolBarItemId);

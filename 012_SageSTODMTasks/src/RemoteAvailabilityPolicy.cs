@@ -54,6 +54,9 @@ namespace Sage.STO.DMTasks
                   try {
                      PreventPing = reg.GetValue("PreventWorkflowPersistencePing").ToString();
                   } catch {};
+                  if (reg != null) {
+                     reg.Close();
+                  }
                   if (PreventPing.Equals("false")) {
                      Trace.WriteLine("pinging workflow persistence");
                      try {

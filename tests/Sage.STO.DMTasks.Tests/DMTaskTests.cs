@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Sage.Messaging;
+using Sage.STO.DMBusiness;
+using Sage.STO.DMCommon;
 using Sage.STO.DMSecurityManager;
 using Sage.UI.AppShell;
 using Xunit;
@@ -17,6 +19,7 @@ namespace Sage.STO.DMTasks.Tests
     public class DMTaskTests : IDisposable
     {
         private const string TaskId = "DMSecurityMigration";
+        private const string SecondTaskId = "DMSecurityMigration2";
         private static readonly int ProcessId = Process.GetCurrentProcess().Id;
         private string _parent;
 
@@ -38,9 +41,10 @@ namespace Sage.STO.DMTasks.Tests
 
         /// <summary>
         /// The Desktop's shipped configuration in a fresh configuration parent folder, with the DM back end's
-        /// availability settings; the shell loads its application file.
+        /// availability settings; the shell loads its application file. With a second task, the catalog's folder
+        /// also holds a copy of the DM task under another id.
         /// </summary>
-        private ShellMainFrame OpenDesktop(string documentVault = "Available", string serviceHost = "Available")
+        private ShellMainFrame OpenDesktop(string documentVault = "Available", string serviceHost = "Available", bool secondTask = false)
         {
             _parent = Path.Combine(Path.GetTempPath(), "dmtest-" + Guid.NewGuid().ToString("N"));
             string config = Path.Combine(_parent, "Config");
@@ -53,6 +57,13 @@ namespace Sage.STO.DMTasks.Tests
             string server = Path.Combine(config, "Document Management", "Server.xml");
             File.WriteAllText(server, File.ReadAllText(server).Replace(">Available</Value>\n    <Value Name=\"ServiceHost\">Available<",
                 ">" + documentVault + "</Value>\n    <Value Name=\"ServiceHost\">" + serviceHost + "<"));
+            if (secondTask)
+            {
+                string catalog = Path.Combine(config, "Common Desktop", "Version 2.0", "Catalog.xml");
+                string text = File.ReadAllText(catalog);
+                int start = text.IndexOf("<Task "), end = text.IndexOf("</Task>") + 7;
+                File.WriteAllText(catalog, text.Insert(end, text.Substring(start, end - start).Replace(TaskId, SecondTaskId)));
+            }
             Environment.SetEnvironmentVariable("LIBRARY_MANIFEST_PARENT_FOLDER", _parent);
             MessagingHostProcessController.Start();
             return new ShellMainFrame(new[] { Path.Combine(config, "Common Desktop", "Version 2.0", "ApplicationSettings.tmbs") });
@@ -61,9 +72,9 @@ namespace Sage.STO.DMTasks.Tests
         /// <summary>
         /// Runs the task from the shell's task bar.
         /// </summary>
-        private static bool RunTask(ShellMainFrame shell)
+        private static bool RunTask(ShellMainFrame shell, string taskId = TaskId)
         {
-            return shell.Controls.OfType<ITaskBar>().Single().ExecuteTask(TaskId);
+            return shell.Controls.OfType<ITaskBar>().Single().ExecuteTask(taskId);
         }
 
         private static DmSecurityMigrationWizard Wizard(ShellMainFrame shell)
@@ -211,6 +222,89 @@ namespace Sage.STO.DMTasks.Tests
                 Assert.True(wizard.IsDisposed);
                 Assert.Equal(0, shell.ContentWindows.Count);
                 Assert.Equal(0, shell.ActiveTaskRegistry.Count);
+            }
+        }
+
+        [Fact]
+        public void AFailedRunLeavesTheTaskToRunAgain()
+        {
+            using (ShellMainFrame shell = OpenDesktop())
+            {
+                // The document manager cannot be made: caching its connection fails. The task bar shows the error.
+                EventHandler<WorkerHandlerEventArgs> failing = delegate { throw new InvalidOperationException("The data folder cannot be reached."); };
+                DocumentManager.ConnectionCacheUpdate += failing;
+                Timer closer = new Timer();
+                closer.Interval = 100;
+                closer.Tick += delegate
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        box.DialogResult = DialogResult.OK;
+                    }
+                };
+                closer.Start();
+                try
+                {
+                    Assert.False(RunTask(shell));
+                }
+                finally
+                {
+                    closer.Dispose();
+                    DocumentManager.ConnectionCacheUpdate -= failing;
+                }
+
+                Assert.True(RunTask(shell));
+                Assert.Same(shell, Wizard(shell).TopLevelControl);
+            }
+        }
+
+        private class RefreshListener : IMessageTarget
+        {
+            public DmSecurityMigrationWizard Wizard;
+            public object Argument;
+            public bool WizardOpen;
+
+            public void ReceiveMessage(string xmlTypeDescriptor, object argument)
+            {
+                Argument = argument;
+                WizardOpen = !Wizard.IsDisposed;
+            }
+        }
+
+        [Fact]
+        public void ClosingTheWizardRefreshesSettingsWithItsDocumentManagerBeforeCleanUp()
+        {
+            using (ShellMainFrame shell = OpenDesktop())
+            {
+                RunTask(shell);
+                // The cleanup disposes the wizard and then its document manager.
+                RefreshListener refresh = new RefreshListener { Wizard = Wizard(shell) };
+                shell.LocalMessageBoard.TargetCache.AddRunningTarget("DocumentManagement.RefreshSettings", refresh);
+                shell.CloseCurrentContentWindow();
+                Application.DoEvents();
+                shell.LocalMessageBoard.TargetCache.RemoveRunningTarget("DocumentManagement.RefreshSettings", refresh);
+
+                Assert.IsType<DocumentManager>(refresh.Argument);
+                Assert.True(refresh.WizardOpen);
+            }
+        }
+
+        [Fact]
+        public void WhatsThisGoesToTheWindowLeftOpenAfterAnotherCloses()
+        {
+            using (ShellMainFrame shell = OpenDesktop(secondTask: true))
+            {
+                ToolStrip toolBar = (ToolStrip)shell.ToolBar;
+                RunTask(shell);
+                string first = shell.ContentWindows.ItemAt(0).ID;
+                RunTask(shell, SecondTaskId);
+                shell.ContentWindows.ShowWindow(first);
+                shell.CloseCurrentContentWindow();
+                Assert.Equal(SecondTaskId, shell.ContentWindows.TaskForWindowAt(0).ID);
+
+                Assert.Single(toolBar.Items.OfType<ToolStripButton>()).PerformClick();
+                shell.CloseCurrentContentWindow();
+                Assert.Empty(toolBar.Items);
             }
         }
     }
