@@ -44,6 +44,11 @@ namespace Sage.Sim.BootstrapClient.Service
         /// </summary>
         private SimMessage _message;
         private int _timerInterval;
+        /// <summary>
+        /// Set by OnStop and cleared by OnStart, so a run that is under way when the service stops
+        /// does not restart the timer.
+        /// </summary>
+        private bool _stopped;
 
         /// <summary>
         /// Required designer variable.
@@ -128,6 +133,7 @@ namespace Sage.Sim.BootstrapClient.Service
         /// <param name="args">Data passed by the start command.</param>
         protected override void OnStart(string[] args)
         {
+            _stopped = false;
             // OnStart can run again after OnStop, so an existing timer is rescheduled rather than
             // replaced by a second one.
             if (_updatesTimer == null)
@@ -148,7 +154,11 @@ namespace Sage.Sim.BootstrapClient.Service
         {
             if (_updatesTimer != null)
             {
-                _updatesTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                lock (_updatesTimer)
+                {
+                    _stopped = true;
+                    _updatesTimer.Change(Timeout.Infinite, Timeout.Infinite);
+                }
             }
         }
 
@@ -160,7 +170,7 @@ namespace Sage.Sim.BootstrapClient.Service
         {
             // The timer is suspended for the whole check, download and install, so a slow run
             // cannot overlap with the next tick. The timer restarts only when the callback reaches
-            // its end.
+            // its end while the service has not been stopped.
             _updatesTimer.Change(Timeout.Infinite, Timeout.Infinite);
 
             string clientMessage;
@@ -186,7 +196,13 @@ namespace Sage.Sim.BootstrapClient.Service
                 }
             }
 
-            _updatesTimer.Change(TimerInterval, TimerInterval);
+            lock (_updatesTimer)
+            {
+                if (!_stopped)
+                {
+                    _updatesTimer.Change(TimerInterval, TimerInterval);
+                }
+            }
         }
 
         /// <summary>

@@ -28,6 +28,8 @@ namespace Sage.Sim.BootstrapClient.Service.Tests
         readonly IpcChannel channel = new IpcChannel("localhost:9090");
         readonly SimMessage listener = new SimMessage();
         AppDomain serviceDomain;
+        // When set, the service is stopped as each message reaches the listener, in the middle of its run.
+        ServiceHost stopWhileSending;
 
         // Run in a domain, this Main makes this exe, signed with the service's key, the domain's entry
         // assembly, as the service is in its own process.
@@ -48,6 +50,8 @@ namespace Sage.Sim.BootstrapClient.Service.Tests
             {
                 string message = listener.Message;
                 messages.Add(message.Substring(message.IndexOf(" - ") + 3));
+                if (stopWhileSending != null)
+                    stopWhileSending.Stop();
             };
             RemotingServices.Marshal(listener, "RemoteSimMessage");
         }
@@ -98,6 +102,12 @@ namespace Sage.Sim.BootstrapClient.Service.Tests
             Assert.False(File.Exists(Path.Combine(DownloadFolder, "20Sim.exe")));
         }
 
+        [Fact]
+        public void StopDuringARunKeepsTheTimerStopped()
+        {
+            Assert.Equal(new[] { "The Sim2 update is not available yet." }, RunService(1, true));
+        }
+
         // Builds 20Sim.cs into the update folder as 20Sim.exe, signed with the key file.
         void BuildUpdate(string keyFile)
         {
@@ -111,8 +121,9 @@ namespace Sage.Sim.BootstrapClient.Service.Tests
         }
 
         // Runs the service in a domain of its own, with its own Mono registry, until it has sent count
-        // messages, then stops it and checks that no further step runs.
-        string[] RunService(int count)
+        // messages, then stops it (or has it stopped during its first message) and checks that no further
+        // step runs.
+        string[] RunService(int count, bool stopDuringRun = false)
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(work, "registry"));
             // Not shadow-copied: Mono finds Client's native stand-in beside it, in the output folder.
@@ -120,13 +131,16 @@ namespace Sage.Sim.BootstrapClient.Service.Tests
             serviceDomain.ExecuteAssembly(Path.Combine(Output, typeof(ClientServiceTests).Assembly.GetName().Name + ".exe"));
             var host = (ServiceHost)serviceDomain.CreateInstanceAndUnwrap(typeof(ServiceHost).Assembly.FullName, typeof(ServiceHost).FullName);
 
+            if (stopDuringRun)
+                stopWhileSending = host;
             host.Start(updateFolder);
             var received = new List<string>();
             while (received.Count < count && messages.TryTake(out string message, 30000))
                 received.Add(message);
             // The run re-arms the timer after its last message.
             Thread.Sleep(500);
-            host.Stop();
+            if (!stopDuringRun)
+                host.Stop();
             Thread.Sleep(2 * Interval + 500);
             Assert.Empty(messages);
             return received.ToArray();
