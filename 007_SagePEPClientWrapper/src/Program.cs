@@ -60,9 +60,9 @@ namespace Sage.PEP.ClientWrapper
                             // Collecting data
                             engine.SetApplicationId(engine.GetApplicationId());
 
-                            // When both switches are given, accounting wins and estimating data is
-                            // not collected in this run.
-                            if (CheckAccounting)
+                            // When both switches are given and both versions are new, accounting wins
+                            // and estimating data is not collected in this run.
+                            if (CheckAccounting && accountingStatus == false)
                             {
                                 engine.CollectPEPData(Strings.AccountingCheck);
                             }
@@ -77,12 +77,18 @@ namespace Sage.PEP.ClientWrapper
                     }
                 }
 
-                // Not reached when an earlier step throws, so the marker file stays on disk after
-                // a failed run.
                 SetInProgressFlag(false);
             }
             catch
             {
+                // A failed run removes the marker file too.
+                try
+                {
+                    SetInProgressFlag(false);
+                }
+                catch
+                {
+                }
             }
 
             return 0;
@@ -124,7 +130,7 @@ namespace Sage.PEP.ClientWrapper
                 {
                     File.Delete(strFilePath);
                 }
-
+                Key.Close();
 
             }
         }

@@ -57,7 +57,9 @@ namespace Sage.Sim.BootstrapClient.Logic
                         if (generalKey != null)
                         {
                             result = (string)generalKey.GetValue("ServerSharedkey");
+                            generalKey.Close();
                         }
+                        softwareKey.Close();
                     }
                 }
                 catch (Exception)

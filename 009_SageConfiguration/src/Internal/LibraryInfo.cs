@@ -141,8 +141,7 @@ namespace Sage.Configuration.Internal
 
 			XPathNodeIterator manifestIterator = manifestNavigator.Select(Constants.ComponentLibraryExpression);
 
-			// When no element matches, nothing is read and no error is raised, so set, name,
-			// version and location stay null and the map stays empty.
+			// A manifest with no library element has no library set id either.
 			if (manifestIterator.MoveNext())
 			{
 				_librarySetId = manifestIterator.Current.GetAttribute(Constants.LibrarySetAttribute, string.Empty);
@@ -177,6 +176,11 @@ namespace Sage.Configuration.Internal
 				SetLocation();
 
 				LoadComProgIdMap(manifestNavigator);
+			}
+			else
+			{
+				string message = string.Format(CultureInfo.CurrentUICulture, Strings.MissingOrEmptyLibrarySetIdFormat, _libraryManifestFile);
+				throw new LibraryManifestSchemaException(_libraryManifestFile, message);
 			}
 		}
 		private void SetLocation()
