@@ -77,6 +77,25 @@ namespace Sage.STO.DMTasks.Tests
             return shell.Controls.OfType<ITaskBar>().Single().ExecuteTask(taskId);
         }
 
+        /// <summary>
+        /// Answers each message box shown with OK, handing its text to seen, until disposed.
+        /// </summary>
+        private static Timer AnswerMessageBoxes(Action<string> seen)
+        {
+            Timer closer = new Timer();
+            closer.Interval = 100;
+            closer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                {
+                    seen((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+                    box.DialogResult = DialogResult.OK;
+                }
+            };
+            closer.Start();
+            return closer;
+        }
+
         private static DmSecurityMigrationWizard Wizard(ShellMainFrame shell)
         {
             return (DmSecurityMigrationWizard)Control.FromHandle((IntPtr)shell.ContentWindows.ItemAt(0).GetWindow());
@@ -115,20 +134,10 @@ namespace Sage.STO.DMTasks.Tests
                 FailingTarget failing = new FailingTarget();
                 shell.LocalMessageBoard.TargetCache.AddRunningTarget("DocumentManagement.TaskStart", failing);
                 string shown = null;
-                Timer closer = new Timer();
-                closer.Interval = 100;
-                closer.Tick += delegate
+                using (AnswerMessageBoxes(text => shown = text))
                 {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
-                    if (box != null)
-                    {
-                        shown = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
-                        box.DialogResult = DialogResult.OK;
-                    }
-                };
-                closer.Start();
-                RunTask(shell);
-                closer.Dispose();
+                    RunTask(shell);
+                }
                 shell.LocalMessageBoard.TargetCache.RemoveRunningTarget("DocumentManagement.TaskStart", failing);
 
                 Assert.Equal("Vault <Main> refused the task.", shown);
@@ -233,23 +242,15 @@ namespace Sage.STO.DMTasks.Tests
                 // The document manager cannot be made: caching its connection fails. The task bar shows the error.
                 EventHandler<WorkerHandlerEventArgs> failing = delegate { throw new InvalidOperationException("The data folder cannot be reached."); };
                 DocumentManager.ConnectionCacheUpdate += failing;
-                Timer closer = new Timer();
-                closer.Interval = 100;
-                closer.Tick += delegate
-                {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
-                    {
-                        box.DialogResult = DialogResult.OK;
-                    }
-                };
-                closer.Start();
                 try
                 {
-                    Assert.False(RunTask(shell));
+                    using (AnswerMessageBoxes(delegate { }))
+                    {
+                        Assert.False(RunTask(shell));
+                    }
                 }
                 finally
                 {
-                    closer.Dispose();
                     DocumentManager.ConnectionCacheUpdate -= failing;
                 }
 
