@@ -1140,6 +1140,7 @@ namespace Sage.Services
 	        finally
 	        {
 		        mutex.ReleaseMutex();
+		        mutex.Close();
 	        }
 
             return document.CreateNavigator();
