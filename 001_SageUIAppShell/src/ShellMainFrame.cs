@@ -457,7 +457,7 @@ internal class ShellImageManager : Sage.Drawing.IImageManager, Sage.Drawing.IIco
     }
 
 
-    public System.Drawing.Icon? IconGetSmallIcon(int index)
+    public System.Drawing.Icon? GetSmallIcon(int index)
     {
         System.Drawing.Icon? result = null;
         if (_smallIcons.Contains(index.ToString()))
@@ -501,7 +501,7 @@ internal class ShellImageManager : Sage.Drawing.IImageManager, Sage.Drawing.IIco
                     _largeImages.Images.Add(largeIcon);
                     int index = _largeImages.Images.Count - 1;
                     // Icons are keyed by the decimal string of their index, for example "3".
-                    // GetLargeIcon and IconGetSmallIcon look them up with the same key.
+                    // GetLargeIcon and GetSmallIcon look them up with the same key.
                     _smallIcons.Add(index.ToString(), smallIcon);
                     _largeIcons.Add(index.ToString(), largeIcon);
                     return index;

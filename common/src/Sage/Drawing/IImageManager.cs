@@ -19,6 +19,6 @@ namespace Sage.Drawing
     public interface IIconStore
     {
         System.Drawing.Icon GetLargeIcon(int index);
-        System.Drawing.Icon IconGetSmallIcon(int index);
+        System.Drawing.Icon GetSmallIcon(int index);
     }
 }
