@@ -664,16 +664,16 @@ namespace Sage.UI.AppShell
 
             //Pull Out Catalog Provider Information
             
-            XmlNode catalogProvierNode = document.SelectSingleNode(_catalogProviderQuery);
+            XmlNode catalogProviderNode = document.SelectSingleNode(_catalogProviderQuery);
             // A CatalogProvider node is required. Its whole XML is kept as a string for later
             // consumers.
-            if (catalogProvierNode == null)
+            if (catalogProviderNode == null)
             {
                 string message = Strings.NoCatalogProviderFoundInConfiguration;
                 // messageLogger not available this early in initialization sequence
                 throw new InvalidOperationException(message);
             }
-            _catalogProviderInfo = catalogProvierNode.OuterXml;
+            _catalogProviderInfo = catalogProviderNode.OuterXml;
         }
 
         /// <summary>
@@ -828,11 +828,11 @@ namespace Sage.UI.AppShell
                         pluginComponentFactory.ComponentsExpression = String.Format("//Root/{0}/Components", ComponentsIdentifier);
                         pluginComponentFactory.Load();
 
-                        foreach (object obj in pluginComponentFactory.PluginCache)
+                        foreach (object component in pluginComponentFactory.PluginCache)
                         {
-                            if (obj is IAppDriver)
+                            if (component is IAppDriver)
                             {
-                                IAppDriver driver = obj as IAppDriver;
+                                IAppDriver driver = component as IAppDriver;
 
                                 if (!driver.Initialize((IAppShell)_hostWindow))
                                 {
@@ -923,11 +923,11 @@ namespace Sage.UI.AppShell
                         pluginComponentFactory.ComponentsExpression = String.Format("//Root/{0}/Components", ComponentsIdentifier);
                         pluginComponentFactory.Load();
 
-                        foreach (object obj in pluginComponentFactory.PluginCache)
+                        foreach (object component in pluginComponentFactory.PluginCache)
                         {
-                            if (obj is ISnapinWindow)
+                            if (component is ISnapinWindow)
                             {
-                                ISnapinWindow snapin = obj as ISnapinWindow;
+                                ISnapinWindow snapin = component as ISnapinWindow;
                                 snapin.Initialize((IAppShell)_hostWindow);
                                 _snapins.Add(snapin);
                             }
