@@ -431,8 +431,7 @@ namespace Sage.UI.AppShell
                 return;
             }
 
-            string message = Strings.CannotLoadApplicationManagerWithoutValidFile;
-            throw new InvalidOperationException(message);
+            throw new InvalidOperationException(Strings.CannotLoadApplicationManagerWithoutValidFile);
         }
 
         /// <summary>
@@ -605,15 +604,13 @@ namespace Sage.UI.AppShell
             XmlNodeList applicationNodes = document.SelectNodes("//Application");
             if (applicationNodes.Count == 0)
             {
-                string message = Strings.NoApplicationNodeFoundInConfiguration;
                 // messageLogger not available this early in initialization sequence
-                throw new InvalidOperationException(message);
+                throw new InvalidOperationException(Strings.NoApplicationNodeFoundInConfiguration);
             }
             if (applicationNodes.Count > 1)
             {
-                string message = Strings.MoreThanOneApplicationNodeFound;
                 // messageLogger not available this early in initialization sequence
-                throw new InvalidOperationException(message);
+                throw new InvalidOperationException(Strings.MoreThanOneApplicationNodeFound);
             }
 
             XmlNode applicationNode = applicationNodes[0];
@@ -669,9 +666,8 @@ namespace Sage.UI.AppShell
             // consumers.
             if (catalogProviderNode == null)
             {
-                string message = Strings.NoCatalogProviderFoundInConfiguration;
                 // messageLogger not available this early in initialization sequence
-                throw new InvalidOperationException(message);
+                throw new InvalidOperationException(Strings.NoCatalogProviderFoundInConfiguration);
             }
             _catalogProviderInfo = catalogProviderNode.OuterXml;
         }
