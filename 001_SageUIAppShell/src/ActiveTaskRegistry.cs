@@ -374,8 +374,7 @@ namespace Sage.UI.AppShell
             // once the process has none left.
             for (ITaskInstance taskInstance = this.Find(runningProcessId); taskInstance != null; taskInstance = this.Find(runningProcessId))
             {
-                ITask task = taskInstance.Task;
-                this.Unregister(task, runningProcessId);
+                this.Unregister(taskInstance.Task, runningProcessId);
             }
         }
 
@@ -399,8 +398,7 @@ namespace Sage.UI.AppShell
             {
                 // Find is non-null here: the process had at least as many registered instances as
                 // entries in the list, and each pass removes only one.
-                ITask task = this.Find(processId).Task;
-                this.Unregister(task, processId);
+                this.Unregister(this.Find(processId).Task, processId);
             }
         }
 
@@ -474,8 +472,7 @@ namespace Sage.UI.AppShell
             ArrayList taskList = new ArrayList();
             // Only live instances are considered, so a modal instance in an exited process is not
             // returned.
-            ITaskInstance[] taskInstanceList = this.RunningTaskInstances();
-            foreach (ITaskInstance taskInstance in taskInstanceList)
+            foreach (ITaskInstance taskInstance in this.RunningTaskInstances())
             {
                 if (taskInstance.IsModal)
                 {

@@ -205,8 +205,7 @@ public class ContentWindowCollection : MarshalByRefObject, Sage.UI.AppShell.Inte
 	public Interfaces.ITask TaskForWindow(string contentWindowId)
 	{
 		ValidateContainedContentWindowId(contentWindowId);
-		int index = Indexof(contentWindowId);
-		return ((ContentWindowInfo)_list[index]!).Task;
+		return ((ContentWindowInfo)_list[Indexof(contentWindowId)]!).Task;
 	}
 
 
