@@ -132,10 +132,9 @@ namespace Sage.Business.CRE.GeneralLedger.CommonServices
 
       mtd = new MessageTypeDescriptor(messageId);
 
-      string mtdXml = _mtdMessageTemplate;
       // Placeholders in order: message id, database folder, license name, license id, user id and
       // encrypted password, each escaped for the XML attribute.
-      string mtdModified = string.Format(mtdXml, Array.ConvertAll(new string[] { messageId, this._dataFolder, this._libraryLicenseName, this._libraryLicenseId, _info.UserId, _info.EncryptedPassword }, System.Security.SecurityElement.Escape));
+      string mtdModified = string.Format(_mtdMessageTemplate, Array.ConvertAll(new string[] { messageId, this._dataFolder, this._libraryLicenseName, this._libraryLicenseId, _info.UserId, _info.EncryptedPassword }, System.Security.SecurityElement.Escape));
 
       mtd.Xml = mtdModified;
 

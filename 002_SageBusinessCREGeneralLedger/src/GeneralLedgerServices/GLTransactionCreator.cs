@@ -234,11 +234,11 @@ namespace Sage.Business.CRE.GeneralLedger.GeneralLedgerServices
       string accountingMethod = tranRow[GLTransaction.TransactionTable.Columns.AccountingMethod].ToString();
       string transactionAutoId = tranRow[GLTransaction.TransactionTable.Columns.TransactionAutoId].ToString();
 
-      DataTable dtTran = _glTran.Tables[GLTransaction.EntryTable.Name];
+      DataTable dtEntry = _glTran.Tables[GLTransaction.EntryTable.Name];
       // Entries are matched to this transaction only by TransactionAutoId, inserted unquoted as
       // for batches.
       string condition = string.Format("{0} = {1}", GLTransaction.EntryTable.Columns.TransactionAutoId, transactionAutoId);
-      DataRow[] entryRows = dtTran.Select(condition);
+      DataRow[] entryRows = dtEntry.Select(condition);
 
       this.writer.WriteStartElement(GlMessagingXml.Transaction);
       
