@@ -359,15 +359,15 @@ namespace Sage.Business.CRE.GeneralLedger
         private string _PrefixBZeros()
         {
             // Length of prefix section 2 (B), used as the number of zeros to pad.
-            int cn = _fs.GetCustomLength(9, 2);
-            return _GetZeros(cn);
+            int length = _fs.GetCustomLength(9, 2);
+            return _GetZeros(length);
         }
 
         private string _PrefixCZeros()
         {
             // Length of prefix section 3 (C), used as the number of zeros to pad.
-            int cn = _fs.GetCustomLength(9, 3);
-            return _GetZeros(cn);
+            int length = _fs.GetCustomLength(9, 3);
+            return _GetZeros(length);
         }
 
         /// <summary>

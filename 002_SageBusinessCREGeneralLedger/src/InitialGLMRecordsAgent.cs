@@ -155,25 +155,25 @@ namespace Sage.Business.CRE.GeneralLedger
         public static string SampleDivision(WorkingSet ws)
         {
             FormattingService fs = new FormattingService();
-            StringBuilder sbuilder1 = new StringBuilder(InitialGLMRecordsAgent.StringLengthBuilder(
+            StringBuilder companySection = new StringBuilder(InitialGLMRecordsAgent.StringLengthBuilder(
                                                         InitialGLMRecordsAgent.CompanyLength(ws),
                                                         '0'));
-            if (sbuilder1.Length > 0)
+            if (companySection.Length > 0)
             {
-                sbuilder1[0] = '1';
+                companySection[0] = '1';
             }
 
-            StringBuilder sbuilder2 = new StringBuilder(InitialGLMRecordsAgent.StringLengthBuilder(
+            StringBuilder divisionSection = new StringBuilder(InitialGLMRecordsAgent.StringLengthBuilder(
                                                         InitialGLMRecordsAgent.DivisionLength(ws),
                                                         '0'));
-            if (sbuilder2.Length > 0)
+            if (divisionSection.Length > 0)
             {
-                sbuilder2[0] = '1';
+                divisionSection[0] = '1';
             }
 
             return fs.FormatText("GLM_MASTER_ACCOUNT_PREFIX_AB",
                                  "PBPRFX",
-                                 sbuilder1.Append(sbuilder2).ToString());
+                                 companySection.Append(divisionSection).ToString());
         }
 
         #region Processing Methods

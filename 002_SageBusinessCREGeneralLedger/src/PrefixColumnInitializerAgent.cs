@@ -238,7 +238,7 @@ namespace Sage.Business.CRE.GeneralLedger
 
 
 
-			string sChangedVal;
+			string sColumnName;
 
 			foreach(DataRow dr in dt.Rows)
 			{
@@ -249,17 +249,17 @@ namespace Sage.Business.CRE.GeneralLedger
 					{
 						if(dc!=null)
 						{
-							sChangedVal = dc.ColumnName;
+							sColumnName = dc.ColumnName;
 							// Only the level and date columns are pushed into existing rows;
 							// description and address defaults affect new rows only.
-							if(sChangedVal=="PAFISC" || sChangedVal=="PABLLVL" ||sChangedVal=="PAPDATE" ||sChangedVal=="PAFDATE")
-								if(dt.Columns[sChangedVal].DefaultValue!=null)
+							if(sColumnName=="PAFISC" || sColumnName=="PABLLVL" ||sColumnName=="PAPDATE" ||sColumnName=="PAFDATE")
+								if(dt.Columns[sColumnName].DefaultValue!=null)
 								{
 									// Non-null cells are overwritten with the new default, while
 									// DBNull cells are left as they are.
-									if(System.Type.GetType("System.DBNull") != dr[sChangedVal].GetType())
+									if(System.Type.GetType("System.DBNull") != dr[sColumnName].GetType())
 									{
-										dr[sChangedVal] = dt.Columns[sChangedVal].DefaultValue;
+										dr[sColumnName] = dt.Columns[sColumnName].DefaultValue;
 									}
 								}
 						}
@@ -318,7 +318,7 @@ namespace Sage.Business.CRE.GeneralLedger
 				dt.Columns["PBPHONE"].DefaultValue = "";
 			}
 
-			string sChangedVal;
+			string sColumnName;
 			foreach(DataRow dr in dt.Rows)
 			{
 				if(dr!=null && dr["PBPRFX"].ToString().Length>0)
@@ -326,13 +326,13 @@ namespace Sage.Business.CRE.GeneralLedger
 					{
 						if(dc!=null)
 						{
-							sChangedVal = dc.ColumnName;
-							if(sChangedVal=="PBBLLVL" ||sChangedVal=="PBPDATE" ||sChangedVal=="PBFDATE")
-								if(dt.Columns[sChangedVal].DefaultValue!=null)
+							sColumnName = dc.ColumnName;
+							if(sColumnName=="PBBLLVL" ||sColumnName=="PBPDATE" ||sColumnName=="PBFDATE")
+								if(dt.Columns[sColumnName].DefaultValue!=null)
 								{
-									if(System.Type.GetType("System.DBNull") != dr[sChangedVal].GetType())
+									if(System.Type.GetType("System.DBNull") != dr[sColumnName].GetType())
 									{
-										dr[sChangedVal] = dt.Columns[sChangedVal].DefaultValue;
+										dr[sColumnName] = dt.Columns[sColumnName].DefaultValue;
 									}
 								}
 						}
