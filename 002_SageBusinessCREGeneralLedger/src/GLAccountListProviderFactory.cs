@@ -47,8 +47,7 @@ namespace Sage.Business.CRE.GeneralLedger
 			IEntityService service = EntityServiceFactory.Create((Sage.AOF.ISession)Sage.Data.CRE.CRESessionFactory.GetCRESession());
 			DataSet ds = service.GetEntity("GLPrefix", "GLPrefixSectionCount");
 			int count = (int)ds.Tables[0].Rows[0][0];
-			int c = count;
-			switch (c)
+			switch (count)
 			{
 				case 1:
 					return new GLPrefixAListProvider(param);

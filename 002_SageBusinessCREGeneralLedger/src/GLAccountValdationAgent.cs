@@ -65,7 +65,7 @@ namespace Sage.Business.CRE.GeneralLedger
 			{				
 				_glv.ValidateAccount(accountNumber, ref csr);
 				// ProcessStatus receives the event args, so it can act on the proposed change.
-				_glv.ProcessStatus( (TaskSession)(this.workingSet as TaskSession),
+				_glv.ProcessStatus( this.workingSet as TaskSession,
 					csr, e);
 			}
 		}
