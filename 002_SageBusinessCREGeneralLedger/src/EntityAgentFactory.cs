@@ -273,11 +273,11 @@ namespace Sage.Business.CRE.GeneralLedger
 					break;
 
 				case "GLBaseAccountsCountForBaseAccountId":
-					GetScalarDataAgent baseAccountsCountAgent2 = new GetScalarDataAgent();
-					baseAccountsCountAgent2.CommandGroup = "CRE_GL_DbCommands";
-					baseAccountsCountAgent2.Command = "GetBaseAccountsCountForBaseAccountId";
-					baseAccountsCountAgent2.ResultingObjectName = "BaseAccountsCount";
-					agent = baseAccountsCountAgent2;
+					GetScalarDataAgent baseAccountsCountForIdAgent = new GetScalarDataAgent();
+					baseAccountsCountForIdAgent.CommandGroup = "CRE_GL_DbCommands";
+					baseAccountsCountForIdAgent.Command = "GetBaseAccountsCountForBaseAccountId";
+					baseAccountsCountForIdAgent.ResultingObjectName = "BaseAccountsCount";
+					agent = baseAccountsCountForIdAgent;
 					break;
 
 				case "GLDivisionsCountForDivisionId":
@@ -709,24 +709,24 @@ namespace Sage.Business.CRE.GeneralLedger
 					GetGLDivisionFromConfigAgent.AddAgent(divisionsEventValidatorAgent);
 
 					// Add message of RowChanged event for all changed and delete rows.
-					RowManagementAgent rowManagementAgentAllDivisions2 = new RowManagementAgent();
-					rowManagementAgentAllDivisions2.DataSet = "GLData";
-					rowManagementAgentAllDivisions2.TableName = "GLDivisions";
-					rowManagementAgentAllDivisions2.SourceTableName =
+					RowManagementAgent rowManagementAgentAllDivisionsConfig = new RowManagementAgent();
+					rowManagementAgentAllDivisionsConfig.DataSet = "GLData";
+					rowManagementAgentAllDivisionsConfig.TableName = "GLDivisions";
+					rowManagementAgentAllDivisionsConfig.SourceTableName =
 						"GLM_MASTER_ACCOUNT_PREFIX_AB";
-					rowManagementAgentAllDivisions2.InstanceName = "DivisionsRowManagementAgent";
-					rowManagementAgentAllDivisions2.ManageRowDeletion =
+					rowManagementAgentAllDivisionsConfig.InstanceName = "DivisionsRowManagementAgent";
+					rowManagementAgentAllDivisionsConfig.ManageRowDeletion =
 						RowManagementAgent.RowDeletionManagement.ExpectRowsDeleted;
-					GetGLDivisionFromConfigAgent.AddAgent(rowManagementAgentAllDivisions2);
+					GetGLDivisionFromConfigAgent.AddAgent(rowManagementAgentAllDivisionsConfig);
 
-					UniqueIDValidationAgent uniqueIDValidationAgentDivisions2 = new UniqueIDValidationAgent();
-					uniqueIDValidationAgentDivisions2.DataSetName = "GLData";
-					uniqueIDValidationAgentDivisions2.DataTableName = "GLDivisions";
-					uniqueIDValidationAgentDivisions2.SourceTableName =
+					UniqueIDValidationAgent uniqueIDValidationAgentDivisionsConfig = new UniqueIDValidationAgent();
+					uniqueIDValidationAgentDivisionsConfig.DataSetName = "GLData";
+					uniqueIDValidationAgentDivisionsConfig.DataTableName = "GLDivisions";
+					uniqueIDValidationAgentDivisionsConfig.SourceTableName =
 						"GLM_MASTER_ACCOUNT_PREFIX_AB";
-					uniqueIDValidationAgentDivisions2.InMemoryTableValidationOnly = true;
+					uniqueIDValidationAgentDivisionsConfig.InMemoryTableValidationOnly = true;
 
-					GetGLDivisionFromConfigAgent.AddAgent(uniqueIDValidationAgentDivisions2);
+					GetGLDivisionFromConfigAgent.AddAgent(uniqueIDValidationAgentDivisionsConfig);
 
 					// Push the PrefixA value down to all of the new Rows so the user doesn't have to re-enter it.
 					DivisionPrefixSectionPropagateAgent divisionPrefixAAgentConfig = new DivisionPrefixSectionPropagateAgent();
@@ -851,25 +851,25 @@ namespace Sage.Business.CRE.GeneralLedger
 					GetGLBaseAccountFromConfigAgent.AddAgent(baseAccountsEventValidatorAgentConfig);
 
 					// Add message of RowChanged event for all changed and delete rows.
-					RowManagementAgent rowManagementAgentAllBaseAccounts2 = new RowManagementAgent();
-					rowManagementAgentAllBaseAccounts2.DataSet = "GLData";
-					rowManagementAgentAllBaseAccounts2.TableName = "GLBaseAccounts";
-					rowManagementAgentAllBaseAccounts2.SourceTableName =
+					RowManagementAgent rowManagementAgentAllBaseAccountsConfig = new RowManagementAgent();
+					rowManagementAgentAllBaseAccountsConfig.DataSet = "GLData";
+					rowManagementAgentAllBaseAccountsConfig.TableName = "GLBaseAccounts";
+					rowManagementAgentAllBaseAccountsConfig.SourceTableName =
 						"GLM_MASTER_BASE_ACCOUNT";
-					rowManagementAgentAllBaseAccounts2.InstanceName = "BaseAccountsRowManagementAgent";
-					rowManagementAgentAllBaseAccounts2.ManageRowDeletion =
+					rowManagementAgentAllBaseAccountsConfig.InstanceName = "BaseAccountsRowManagementAgent";
+					rowManagementAgentAllBaseAccountsConfig.ManageRowDeletion =
 						RowManagementAgent.RowDeletionManagement.ExpectRowsDeleted;
 
-					GetGLBaseAccountFromConfigAgent.AddAgent(rowManagementAgentAllBaseAccounts2);
+					GetGLBaseAccountFromConfigAgent.AddAgent(rowManagementAgentAllBaseAccountsConfig);
 
-					UniqueIDValidationAgent uniqueIDValidationAgentBaseAccounts2 = new UniqueIDValidationAgent();
-					uniqueIDValidationAgentBaseAccounts2.DataSetName = "GLData";
-					uniqueIDValidationAgentBaseAccounts2.DataTableName = "GLBaseAccounts";
-					uniqueIDValidationAgentBaseAccounts2.SourceTableName =
+					UniqueIDValidationAgent uniqueIDValidationAgentBaseAccountsConfig = new UniqueIDValidationAgent();
+					uniqueIDValidationAgentBaseAccountsConfig.DataSetName = "GLData";
+					uniqueIDValidationAgentBaseAccountsConfig.DataTableName = "GLBaseAccounts";
+					uniqueIDValidationAgentBaseAccountsConfig.SourceTableName =
 						"GLM_MASTER_BASE_ACCOUNT";
-					uniqueIDValidationAgentBaseAccounts2.InMemoryTableValidationOnly = true;
+					uniqueIDValidationAgentBaseAccountsConfig.InMemoryTableValidationOnly = true;
 
-					GetGLBaseAccountFromConfigAgent.AddAgent(uniqueIDValidationAgentBaseAccounts2);
+					GetGLBaseAccountFromConfigAgent.AddAgent(uniqueIDValidationAgentBaseAccountsConfig);
 					agent = GetGLBaseAccountFromConfigAgent;
 					break;
 
