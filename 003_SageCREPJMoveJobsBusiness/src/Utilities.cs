@@ -168,8 +168,7 @@ namespace Sage.CRE.PJMoveJobsBusiness
                     // with a lock (true), because a current-to-archive move overwrites them next.
                     if (!AreABFilesAccessible(ws, ref pfo, false, true))
                     {
-                        MoveJobsPJFilesAccessibilityException pjFilesAccessibilit = new MoveJobsPJFilesAccessibilityException(pfo);
-                        throw pjFilesAccessibilit;
+                        throw new MoveJobsPJFilesAccessibilityException(pfo);
                     }
                 }
                 PrepareABFiles(ws, sourceFolderType, destinationFolderType);
@@ -182,8 +181,7 @@ namespace Sage.CRE.PJMoveJobsBusiness
                     // mandatory at this point, since they have just been created or copied.
                     if (!AreMoveJobsFilesAccessible(ws, ref pfo, true))
                     {
-                        MoveJobsPJFilesAccessibilityException pjFilesAccessibilit = new MoveJobsPJFilesAccessibilityException(pfo);
-                        throw pjFilesAccessibilit;
+                        throw new MoveJobsPJFilesAccessibilityException(pfo);
                     }
                 }
 
