@@ -26,13 +26,13 @@ namespace Sage.CRE.PJMoveJobsBusiness
 
             // The working set must hold the row under "DataRow" and the PJJobsMoveData under
             // "IMoveData"; the cast fails for any other IMoveData type.
-            DataRow _row = (DataRow)workingSet.GetValue("DataRow");
+            DataRow row = (DataRow)workingSet.GetValue("DataRow");
 
             // Determine if the row returned is valid, i.e. is it physically present in the sending data folder.
             try
             {
                 WorkingSet ws = new WorkingSet();
-                ws.AddValue("@jobID", _row["JID"]);
+                ws.AddValue("@jobID", row["JID"]);
                 PJJobsMoveData md = (PJJobsMoveData)workingSet.GetValue("IMoveData");
 
                 DataAccessor datacontext = new DataAccessor(md.Source);

@@ -12,10 +12,10 @@ namespace Sage.CRE.PJMoveJobsBusiness
 
         protected override void OnActivate()
         {
-            DataRow _row = (DataRow)workingSet.GetValue("DataRow");
+            DataRow row = (DataRow)workingSet.GetValue("DataRow");
 
             // The row must contain JNUM and JDESC; a missing column throws from the indexer.
-            string description = string.Format("{0} {1} {2}", "[16I]", _row["JNUM"], _row["JDESC"]);
+            string description = string.Format("{0} {1} {2}", "[16I]", row["JNUM"], row["JDESC"]);
             workingSet.SetValue("Description", description);
         }
 
