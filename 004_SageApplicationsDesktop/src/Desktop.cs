@@ -137,8 +137,7 @@ namespace Sage.Applications.Desktop
 
                     if (_splashScreen != null)
                     {
-                        int handle = 0;
-                        _splashScreen.Show((IntPtr)handle, GetSplashScreenData(), (short)4);
+                        _splashScreen.Show(IntPtr.Zero, GetSplashScreenData(), 4);
                         // This is a one-shot timer. It fires once after 5000 ms, never repeats,
                         // and releases the splash object on a thread-pool thread while the shell
                         // keeps loading.
