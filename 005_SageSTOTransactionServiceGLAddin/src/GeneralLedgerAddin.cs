@@ -25,11 +25,11 @@ namespace Sage.STO.TransactionServiceGLAddin
 		{
 			ArgumentValidator.ValidateNonNullReference( sessionState, "sessionState", 
 				"GeneralLedgerAddin:Setup" );
-			GeneralLedgerServices.GLTransactionCreator GLTransactionCreator = 
+			GeneralLedgerServices.GLTransactionCreator GltTransactionCreator = 
 				new GeneralLedgerServices.GLTransactionCreator();
 
 			sessionState.AddValue( "GLTransactionCreator", 
-				GLTransactionCreator );
+				GltTransactionCreator );
 
 			CommonServiceResults Results = new CommonServiceResults();
 
@@ -49,10 +49,10 @@ namespace Sage.STO.TransactionServiceGLAddin
 			string PostingMethod = (string)((Hashtable)sessionState.GetValue(
 				TransactionService.TransactionService.EntityParametersKey))[GltConstants.ParamPostingMethod];
 
-			GLTransactionCreator.ReserveResources( InterfaceActive, CreateEntries, PostingMethod, ref Results );
+			GltTransactionCreator.ReserveResources( InterfaceActive, CreateEntries, PostingMethod, ref Results );
 
 			// Send results back to user in affect
-			GLTransactionCreator.ProcessStatus( sessionState as TaskSession, Results );
+			GltTransactionCreator.ProcessStatus( sessionState as TaskSession, Results );
 		}
 
 		/// <summary>
