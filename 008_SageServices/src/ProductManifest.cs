@@ -226,10 +226,10 @@ namespace Sage.Services
 			{
 				// CreateText truncates the file; the mutex keeps readers from loading it while it
 				// is partly written.
-				using (TextWriter tr = File.CreateText(filename))
+				using (TextWriter writer = File.CreateText(filename))
 				{
 					XmlSerializer serializer = new XmlSerializer(typeof(ProductManifest));
-					serializer.Serialize(tr, this);
+					serializer.Serialize(writer, this);
 				}
 			}
 			finally
@@ -277,10 +277,10 @@ namespace Sage.Services
 
 				        reader = new XmlTextReader(textReader);
 				        reader.XmlResolver = null;
-				        object obj = serializer.Deserialize(reader);
-				        if (obj != null && obj is ProductManifest)
+				        object deserialized = serializer.Deserialize(reader);
+				        if (deserialized != null && deserialized is ProductManifest)
 				        {
-				            p = (ProductManifest) obj;
+				            p = (ProductManifest) deserialized;
 				        }
 
 				        if (reader != null)
