@@ -1322,16 +1322,14 @@ namespace Sage.Services
             // check for empty/null versions - these are lower than any valid version
             try
             {
-                SIMVersion version = new SIMVersion(version1);
-                simVersion1 = version;
+                simVersion1 = new SIMVersion(version1);
             }
             catch (Exception)
             { }
 
             try
             {
-                SIMVersion version = new SIMVersion(version2);
-                simVersion2 = version;
+                simVersion2 = new SIMVersion(version2);
             }
             catch (Exception)
             { 
