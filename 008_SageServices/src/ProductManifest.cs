@@ -1074,17 +1074,17 @@ namespace Sage.Services
         public bool HasProduct(string suitename, string suiteversion, string productname)
         {
             // Errors are swallowed, so a missing file reads as "product not found".
-            bool hasProdut = false;
+            bool hasProduct = false;
             try
             {
                 ProductManifestLite manifest = new ProductManifestLite();
-                hasProdut = manifest.HasProduct(suitename, suiteversion, productname);
+                hasProduct = manifest.HasProduct(suitename, suiteversion, productname);
             }
             catch
             {
             }
 
-            return hasProdut;
+            return hasProduct;
         }
 
         /// <summary>
@@ -1221,7 +1221,7 @@ namespace Sage.Services
         /// <returns>Boolean signifying whether the product was found in the manifest XML file.</returns>
         public bool HasProduct(string suitename, string suiteversion, string productname)
         {
-            bool hasProdut = false;
+            bool hasProduct = false;
 
             string productQuery = string.Format("/ProductManifest/Suites/Suite[@Name={0} and @Version={1}]/Products/Product[@ProductName={2}]", ToXPathLiteral(suitename), ToXPathLiteral(suiteversion), ToXPathLiteral(productname));
 
@@ -1229,10 +1229,10 @@ namespace Sage.Services
             XPathNodeIterator iterator = navigator.Select(productQuery);
             if (iterator.MoveNext())
             {
-                hasProdut = true;
+                hasProduct = true;
             }
 
-            return hasProdut;
+            return hasProduct;
         }
 
         /// <summary>
