@@ -148,16 +148,16 @@ namespace Sage.Sim.BootstrapClient.Logic
             {
                 // Determine the local location to download the installer to: the root of the
                 // local drive (c:\ on Windows, / on Linux)
-                string tempPath = Path.GetPathRoot(Path.GetTempPath());
-                string downLoadFolder = Path.Combine(tempPath, "STOSim");
-                if (!Directory.Exists(downLoadFolder))
+                string driveRoot = Path.GetPathRoot(Path.GetTempPath());
+                string downloadFolder = Path.Combine(driveRoot, "STOSim");
+                if (!Directory.Exists(downloadFolder))
                 {
-                    Directory.CreateDirectory(downLoadFolder);
+                    Directory.CreateDirectory(downloadFolder);
                 }
                 // Get the update installer file from the source location and
                 // copy it to the local folder.
                 string remotePath = Path.Combine(SourceLocation, "20Sim.exe");
-                string localPath = Path.Combine(downLoadFolder, "20Sim.exe");
+                string localPath = Path.Combine(downloadFolder, "20Sim.exe");
                 // Delete this one first if it already exists
                 if (File.Exists(localPath))
                 {
@@ -183,8 +183,8 @@ namespace Sage.Sim.BootstrapClient.Logic
         /// the result of the method</param>
         public static void Install(out string description)
         {
-            string tempPath = Path.Combine(Path.GetPathRoot(Path.GetTempPath()), "STOSim");
-            string localPath = Path.Combine(tempPath, "20Sim.exe");
+            string downloadFolder = Path.Combine(Path.GetPathRoot(Path.GetTempPath()), "STOSim");
+            string localPath = Path.Combine(downloadFolder, "20Sim.exe");
             if (File.Exists(localPath))
             {
                 // Check the signature on the downloaded 20Sim.exe
@@ -240,8 +240,8 @@ namespace Sage.Sim.BootstrapClient.Logic
 
             if (!String.IsNullOrEmpty(errorLocation) && Directory.Exists(errorLocation))
             {
-                string errorLogPath = "InstallError_SageInstallManager[" + Environment.MachineName + "].txt";
-                string filePath = Path.Combine(errorLocation, errorLogPath);
+                string errorLogFileName = "InstallError_SageInstallManager[" + Environment.MachineName + "].txt";
+                string filePath = Path.Combine(errorLocation, errorLogFileName);
 
                 StreamWriter log = null;
                 try
