@@ -285,24 +285,24 @@ namespace Sage.Sim.BootstrapClient.Logic
             try
             {
                 // Retrieve the public key from the downloaded assembly
-                AssemblyName an = AssemblyName.GetAssemblyName(path);
-                if (an != null)
+                AssemblyName assemblyName = AssemblyName.GetAssemblyName(path);
+                if (assemblyName != null)
                 {
                     // Convert the encoded byte array in the public key to 
                     // an encoded base 64 string
-                    byte[] remoteKey = an.GetPublicKey();
-                    string remoteToken = remoteKey != null ? Convert.ToBase64String(remoteKey) : null;
+                    byte[] remoteKey = assemblyName.GetPublicKey();
+                    string remoteKeyBase64 = remoteKey != null ? Convert.ToBase64String(remoteKey) : null;
 
                     // Retrieve the public key of the current assembly
                     byte[] localKey = Assembly.GetEntryAssembly().GetName().GetPublicKey();
-                    string localToken = localKey != null ? Convert.ToBase64String(localKey) : null;
+                    string localKeyBase64 = localKey != null ? Convert.ToBase64String(localKey) : null;
 
                     // Only return true if the keys are both found and they are identical
                     // and the strong name signature of the downloaded assembly is valid -
                     // that indicates that the same key was used to sign
                     // both assemblies
-                    if (!string.IsNullOrEmpty(remoteToken) && !string.IsNullOrEmpty(localToken)
-                        && remoteToken == localToken)
+                    if (!string.IsNullOrEmpty(remoteKeyBase64) && !string.IsNullOrEmpty(localKeyBase64)
+                        && remoteKeyBase64 == localKeyBase64)
                     {
                         bool wasVerified = false;
                         result = StrongNameSignatureVerificationEx(path, true, ref wasVerified)
