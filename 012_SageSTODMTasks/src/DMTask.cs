@@ -33,9 +33,9 @@ namespace Sage.STO.DMTasks
                     if (false == _appshell.ContentWindows.Contains(_contentWindow.ID)) {
                         IMessageTypeDescriptor startTaskDescriptor = new MessageTypeDescriptor("DocumentManagement.TaskStart");
                         startTaskDescriptor.ExtendedXml = "<Task Id='" + _ID + "'/>";
-                        string rc = _appshell.LocalMessageBoard.SendMessage(startTaskDescriptor.Xml, null);
+                        string responseXml = _appshell.LocalMessageBoard.SendMessage(startTaskDescriptor.Xml, null);
 
-                        MessageResponseCollection taskStartResponse = new MessageResponseCollection(rc);
+                        MessageResponseCollection taskStartResponse = new MessageResponseCollection(responseXml);
                         if (0 < taskStartResponse.ErrorCount) {
                             // Error 10061 gets a dedicated restart message. Any other first error is
                             // shown with its XML escaping removed.
