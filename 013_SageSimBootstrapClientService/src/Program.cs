@@ -122,20 +122,20 @@ namespace Sage.Sim.BootstrapClient.Service
         internal static bool Install( out string result )
         {
             bool installSuccess = false;
-            TransactedInstaller install = new TransactedInstaller();
+            TransactedInstaller transactedInstaller = new TransactedInstaller();
 
             //Installer for Service
             var installer = new ClientServiceInstaller();
-            install.Installers.Add( installer );
+            transactedInstaller.Installers.Add( installer );
             // assemblypath names the executable that gets registered as the service binary.
             string[] args = new string[] { string.Format( "/assemblypath={0}", Assembly.GetExecutingAssembly().Location ) };
             try
             {
                 InstallContext context = new InstallContext( null, args );
-                install.Context = context;
+                transactedInstaller.Context = context;
                 // TransactedInstaller rolls back on failure, so a failed install leaves no partial
                 // registration.
-                install.Install( new System.Collections.Hashtable() );
+                transactedInstaller.Install( new System.Collections.Hashtable() );
                 result = "Success";
                 installSuccess = true;
             }
@@ -149,15 +149,15 @@ namespace Sage.Sim.BootstrapClient.Service
 
         internal static void Uninstall()
         {
-            TransactedInstaller install = new TransactedInstaller();
+            TransactedInstaller transactedInstaller = new TransactedInstaller();
 
             //Installer for Service
             var installer = new ClientServiceInstaller();
-            install.Installers.Add( installer );
+            transactedInstaller.Installers.Add( installer );
             string[] args = new string[] { string.Format( "/assemblypath={0}", Assembly.GetExecutingAssembly().Location ) };
             InstallContext context = new InstallContext( null, args );
-            install.Context = context;
-            install.Uninstall( null );
+            transactedInstaller.Context = context;
+            transactedInstaller.Uninstall( null );
         }
 
         internal static ClientServiceStatus GetServiceStatus( string serviceName )
