@@ -162,7 +162,7 @@ namespace Sage.Sim.BootstrapClient.Service
 
         internal static ClientServiceStatus GetServiceStatus( string serviceName )
         {
-            ClientServiceStatus info = ClientServiceStatus.Unknown;
+            ClientServiceStatus status = ClientServiceStatus.Unknown;
             // The loop scans every service and matches the name exactly.
             ServiceController[] services = ServiceController.GetServices();
 
@@ -170,16 +170,16 @@ namespace Sage.Sim.BootstrapClient.Service
             {
                 if( serviceControl.ServiceName == serviceName )
                 {
-                    info |= ClientServiceStatus.Installed;
+                    status |= ClientServiceStatus.Installed;
                     // Running is set only alongside Installed. A service in StartPending counts as
                     // not running.
                     if( serviceControl.Status == ServiceControllerStatus.Running )
-                        info |= ClientServiceStatus.Running;
+                        status |= ClientServiceStatus.Running;
                 }
             }
 
 
-            return info;
+            return status;
         }
     }
 }
