@@ -60,7 +60,7 @@ namespace Sage.Environment.Verification {
             System.Windows.Forms.Application.EnableVisualStyles();
             System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
 
-            string registryBackup = string.Empty;
+            string version = string.Empty;
 
             // Reads the raw process command line rather than the arguments passed to Main, so the
             // match includes the executable path entry; only the first "/version:" argument is
@@ -69,9 +69,9 @@ namespace Sage.Environment.Verification {
                     return argument.StartsWith("/version:", StringComparison.InvariantCultureIgnoreCase);
             });
             if (index != -1) {
-                registryBackup = Environment.GetCommandLineArgs()[index].ToString();
+                version = Environment.GetCommandLineArgs()[index].ToString();
                 // Keeps everything after the first colon, so "/version:1:2" yields "1:2".
-                registryBackup = registryBackup.Substring(registryBackup.IndexOf(":") + 1);
+                version = version.Substring(version.IndexOf(":") + 1);
             }
 
             // ExecutionContext is a flags value; this is true whenever the Initialize bit is set,
@@ -238,11 +238,11 @@ namespace Sage.Environment.Verification {
 
             // store the settings only when the scan completed successfully.
             // let the setting fail if scan did not complete to allow for retry in case of crash, reboot etc.
-            if (initializeOnly && (Environment.ExitCode == 0)) {
-                SVRegistry.PutSSVSettings(ExecutionContext.Initialize, registryBackup);
-                SVRegistry.PutSSVSettings(ExecutionContext.Activate, registryBackup);
-            } else if (activateOnly && (Environment.ExitCode == 0)) {
-                SVRegistry.PutSSVSettings(ExecutionContext.Activate, registryBackup);
+            if (initializeOnly && (Environment.ExitCode == Convert.ToInt32(ExitCode.ScanCompletedWithNoFailures, CultureInfo.InvariantCulture))) {
+                SVRegistry.PutSSVSettings(ExecutionContext.Initialize, version);
+                SVRegistry.PutSSVSettings(ExecutionContext.Activate, version);
+            } else if (activateOnly && (Environment.ExitCode == Convert.ToInt32(ExitCode.ScanCompletedWithNoFailures, CultureInfo.InvariantCulture))) {
+                SVRegistry.PutSSVSettings(ExecutionContext.Activate, version);
             }
         }
 
@@ -699,12 +699,12 @@ namespace Sage.Environment.Verification {
             get {
                 if (!_remoteCheck.HasValue) {
                     // parse the command line only once!
-                    string updateExecutablePath = string.Empty;
+                    string sessionId = string.Empty;
                     // examine the command line for the flag denoting "remote check only"
                     foreach (string argument in Environment.GetCommandLineArgs()) {
                         if (argument.StartsWith("/remoteCheck:", StringComparison.InvariantCultureIgnoreCase)) {
-                            updateExecutablePath = argument.Substring(argument.IndexOf(':') + 1).Trim(new char[] { '\"' });
-                            _sessionId = updateExecutablePath;
+                            sessionId = argument.Substring(argument.IndexOf(':') + 1).Trim(new char[] { '\"' });
+                            _sessionId = sessionId;
                             break;
                         }
                     }
@@ -716,7 +716,7 @@ namespace Sage.Environment.Verification {
                             break;
                         }
                     }
-                    _remoteCheck = !string.IsNullOrEmpty(updateExecutablePath);
+                    _remoteCheck = !string.IsNullOrEmpty(sessionId);
                 }
                 return (bool)_remoteCheck;
             }
@@ -726,15 +726,15 @@ namespace Sage.Environment.Verification {
             get {
                 if (!_remoteFix.HasValue) {
                     // parse the command line only once!
-                    string updateExecutablePath = string.Empty;
+                    string sessionId = string.Empty;
                     // examine the command line for the flag denoting "remote fix only"
                     foreach (string argument in Environment.GetCommandLineArgs()) {
                         if (argument.StartsWith("/remoteFix:", StringComparison.InvariantCultureIgnoreCase)) {
                             // This shares _sessionId with RemoteCheck. Because RemoteFix is read
                             // first in SystemCheckExcluded, when both options appear the later
                             // getter's value wins.
-                            updateExecutablePath = argument.Substring(argument.IndexOf(':') + 1).Trim(new char[] { '\"' });
-                            _sessionId = updateExecutablePath;
+                            sessionId = argument.Substring(argument.IndexOf(':') + 1).Trim(new char[] { '\"' });
+                            _sessionId = sessionId;
                             break;
                         }
                     }
@@ -746,7 +746,7 @@ namespace Sage.Environment.Verification {
                             break;
                         }
                     }
-                    _remoteFix = !string.IsNullOrEmpty(updateExecutablePath);
+                    _remoteFix = !string.IsNullOrEmpty(sessionId);
                 }
                 return (bool)_remoteFix;
             }
