@@ -8,7 +8,7 @@ namespace Sage.Environment.Verification.Internal {
     /// </summary>
     internal sealed class ActivationInfo {
         private string _assemblyPathOrFullName;
-        private string _typeName;
+        private string _typeFullName;
         private bool _disableCaching;
 
         public ActivationInfo() {
@@ -26,11 +26,11 @@ namespace Sage.Environment.Verification.Internal {
 
         public string TypeFullName {
             get {
-                return _typeName;
+                return _typeFullName;
             }
 
             set {
-                _typeName = value;
+                _typeFullName = value;
             }
         }
 

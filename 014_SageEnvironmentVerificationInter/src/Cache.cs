@@ -51,11 +51,11 @@ namespace Sage.Environment.Verification.Internal
       }
     }
 
-    private static string _newValue = null;
+    private static string _newSuccessResult = null;
     public static string NewSuccessResult
     {
-      get { return _newValue; }
-      set { _newValue = value; }
+      get { return _newSuccessResult; }
+      set { _newSuccessResult = value; }
     }
 
     public static ReadOnlyCollection<ActivationInfo> CurrentNonCachedChecksActivationInformation

@@ -14,8 +14,8 @@ namespace Sage.Environment.Verification.Internal
       
       public void OnSystemCheckStateUpdate(object sender, SystemCheckStateUpdateEventArgs args)
       {
-			SystemCheckInfo scInfo = _systemCheckInfo[Convert.ToInt32(args.Index)];
-         scInfo.UpdateState(args);
+			SystemCheckInfo systemCheckInfo = _systemCheckInfo[Convert.ToInt32(args.Index)];
+         systemCheckInfo.UpdateState(args);
 
          if (args.State == SystemCheckState.CheckFinished)
          {

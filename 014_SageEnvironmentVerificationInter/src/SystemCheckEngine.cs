@@ -47,11 +47,11 @@ namespace Sage.Environment.Verification.Internal
          	_restartRequired = false;
          }
 
-         for (uint scCount = 0; scCount < systemCheckInfo.Count; ++scCount)
+         for (uint systemCheckIndex = 0; systemCheckIndex < systemCheckInfo.Count; ++systemCheckIndex)
          {
-            ExecutionContextInfo executionContextInfo = new ExecutionContextInfo(scCount, systemCheckInfo[Convert.ToInt32(scCount)].SystemCheck);
+            ExecutionContextInfo executionContextInfo = new ExecutionContextInfo(systemCheckIndex, systemCheckInfo[Convert.ToInt32(systemCheckIndex)].SystemCheck);
 
-            FireSystemCheckStateUpdate(this, new SystemCheckStateUpdateEventArgs(scCount, SystemCheckState.CheckStarted));
+            FireSystemCheckStateUpdate(this, new SystemCheckStateUpdateEventArgs(systemCheckIndex, SystemCheckState.CheckStarted));
 
             ISystemCheckResult systemCheckResult = null;
             try
@@ -79,7 +79,7 @@ namespace Sage.Environment.Verification.Internal
                   resultDetails.AsReadOnly(), systemCheckResult.FailureInfo);
             }
                     
-            FireSystemCheckStateUpdate(this, new SystemCheckStateUpdateEventArgs(scCount, SystemCheckState.CheckFinished,
+            FireSystemCheckStateUpdate(this, new SystemCheckStateUpdateEventArgs(systemCheckIndex, SystemCheckState.CheckFinished,
                systemCheckResult, executionContextInfo.FixesAttemptedCount, executionContextInfo.FixesSucceededCount, executionContextInfo.RestartRequired));
 
             lock (_syncRoot)

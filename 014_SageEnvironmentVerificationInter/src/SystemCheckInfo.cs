@@ -119,10 +119,10 @@ namespace Sage.Environment.Verification.Internal
 		/// </value>
 		public uint OrderIndex
 		{
-			get { return _index; }
+			get { return _orderIndex; }
 			// OrderIndex is assigned from outside and is independent of CreationSequence; nothing
 			// here keeps it unique within a tier.
-			set { _index = value; }
+			set { _orderIndex = value; }
 		}
 
 		/// <summary>
@@ -230,7 +230,7 @@ namespace Sage.Environment.Verification.Internal
 		/// <summary>
 		/// The execution index of the system check within the execution tier.
 		/// </summary>
-		private uint _index;
+		private uint _orderIndex;
 		/// <summary>
 		/// This variable is used to provide instances of SystemCheckInfo with a mechanism for
 		/// determining relative creation sequence order.
